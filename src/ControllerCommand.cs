@@ -1,0 +1,9 @@
+public class ControllerCommand : ICommand
+{
+    #region ICommand Members
+    public virtual void Execute(IMessage message)
+    {
+
+    }
+    #endregion
+}

@@ -1,0 +1,114 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Threading;
+using System.Collections.Generic;
+
+using UnityEngine;
+
+public class HTTPDownLoad
+{
+	private string savePath;
+	private string url;
+	private int timeout;
+	private Thread thread;
+
+	private bool isStop;
+
+	public float Progress { get; private set; }
+	public int Status { get; private set; }
+	public string Error { get; set; }
+	public long TotalLength { get; private set; }
+
+	public HTTPDownLoad(string url, string savePath, int timeout)
+	{
+		this.savePath = savePath;
+		this.url = url;
+		this.timeout = timeout;
+	}
+
+	public void DownLoad()
+	{
+		thread = new Thread(StartDownLoad);
+		thread.IsBackground = true;
+		thread.Start();
+	}
+
+	private void StartDownLoad()
+	{
+		try
+		{
+			string path = savePath + "/OTA.bytes";
+			if (!File.Exists(path))
+			{
+				File.Create(path).Dispose();
+			}
+			FileStream fileStream = new FileStream(path, FileMode.OpenOrCreate, FileAccess.Write);
+			long num = fileStream.Length;
+			TotalLength = GetDownLoadFileSize();
+			Debug.LogFormat("fileLen:{0}",TotalLength);
+			if (num < TotalLength)
+			{
+				fileStream.Seek(num, SeekOrigin.Begin);
+
+				HttpWebRequest httpWebRequest = WebRequest.Create(url) as HttpWebRequest;
+				httpWebRequest.AddRange((int)num);
+				httpWebRequest.Timeout = timeout;
+
+				Stream responseStream = httpWebRequest.GetResponse().GetResponseStream();
+				if (responseStream.CanTimeout)
+				{
+					responseStream.ReadTimeout = timeout;
+				}
+
+				byte[] array = new byte[4096];
+				int num2 = -1;
+				while ((num2 = responseStream.Read(array, 0, array.Length)) > 0)
+				{
+					if (isStop)
+					{
+						break;
+					}
+					fileStream.Write(array, 0, num2);
+					num += num2;
+					Progress = (float)num * 1f / (float)TotalLength;
+				}
+				responseStream.Close();
+				responseStream.Dispose();
+			}
+			else
+			{
+				Progress = 1f;
+			}
+			fileStream.Close();
+			fileStream.Dispose();
+
+			if (Progress == 1f)
+			{
+				Status = 1;
+				Debug.Log("download finish");
+				Facade.Instance.SendMessageCommand("downloadSucc", null);
+			}
+			
+		}
+		catch (Exception obj)
+		{
+			Error = obj.Message;
+			Status = -1;
+		}
+	}
+
+	public long GetDownLoadFileSize()
+	{
+		HttpWebRequest httpWebRequest = WebRequest.Create(url) as HttpWebRequest;
+		httpWebRequest.Method = "HEAD";
+		httpWebRequest.Timeout = timeout;
+		HttpWebResponse httpWebResponse = httpWebRequest.GetResponse() as HttpWebResponse;
+		return httpWebResponse.ContentLength;
+	}
+
+	public void Close()
+	{
+		isStop = true;
+	}
+}

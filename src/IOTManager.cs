@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IOTManager
+{
+    string GetOT(string key,params string[] args);
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+
+namespace Vuforia
+{
+    public class WordBehaviour : WordAbstractBehaviour
+    {
+
+    }
+
+}
