@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using PathologicalGames;
+using Context.Core;
 using UnityEngine;
 
 /// <summary>

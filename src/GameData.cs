@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Threading;
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 
 static public class GameData
 {
@@ -618,7 +619,7 @@ static public class GameData
 	}
 
 	#region "save & load data"
-	public static void Save(bool useMask, System.Action callBack = null)
+	public static void Save(bool useMask = false, System.Action callBack = null)
 	{
 		UIManager.GetInstance ().ShowWindow (WindowID.WindowID_Waiting, new ShowWindowData(useMask));
 		Loom.RunAsync(delegate ()

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System;
 
 using ThinksquirrelSoftware.Utilities;
-using InternalMsgManager;
+using static InternalMsgManager;
 
 /// <summary>
 /// Runs the toilet scene. The lid opens, the camera moves in, the pet drops an item, and the item

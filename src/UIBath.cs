@@ -3,6 +3,7 @@ using System.Collections;
 using System;
 using System.Collections.Generic;
 using PathologicalGames;
+using Context.Core;
 
 public class UIBath : UIBaseWindow
 {

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using ConfigData;
+using static ConfigData;
 
 /// <summary>
 /// One tile in the bath item list; shows a CBathItem by its state (0, 1 or 2) and toggles selection

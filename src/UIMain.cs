@@ -271,6 +271,7 @@ public class UIMain : UIBaseWindow, IView
                 Debug.Log("该下蛋了！");
                 isEggEnable = true;
                 mask.SetActive(true);
+                StopCoroutine("EggCollect");
                 StartCoroutine("EggCollect");
             }
         }
@@ -1038,8 +1039,61 @@ public class UIMain : UIBaseWindow, IView
             mask.SetActive(true);
             isEggEnable = true;
             Debug.Log("要下蛋了");
+            StopCoroutine("EggCollect");
             StartCoroutine("EggCollect");
         }
+    }
+
+    /// <summary>
+    /// 收蛋：集满的蛋抖动，点击后蛋碎，再点击收下新蛋
+    /// </summary>
+    IEnumerator EggCollect()
+    {
+        // A run cut short (the window hidden, or EggCollect started again) left the egg shaken, so
+        // it goes back to its resting pose before that pose is read.
+        if (waitForEggBoom)
+        {
+            shake_1.transform.localPosition = originPosition_1;
+            shake_2.transform.localPosition = originPosition_2;
+            shake_r1.transform.rotation = shake_r2.transform.rotation = originRotation;
+        }
+        originPosition_1 = shake_1.transform.localPosition;
+        originPosition_2 = shake_2.transform.localPosition;
+        originRotation = shake_r1.transform.rotation;
+        eggBoomEff.SetActive(false);
+        waitForCollectEgg = false;
+        waitForEggBoom = true;
+        // The egg shakes in bursts that die down by shake_decay each frame, until the egg's click
+        // handler clears waitForEggBoom and puts the egg back to its resting pose.
+        float intensity = shake_intensity;
+        while (waitForEggBoom)
+        {
+            if (intensity <= 0)
+            {
+                intensity = shake_intensity;
+            }
+            shake_1.transform.localPosition = originPosition_1 + UnityEngine.Random.insideUnitSphere * intensity;
+            shake_2.transform.localPosition = originPosition_2 + UnityEngine.Random.insideUnitSphere * intensity;
+            shake_r1.transform.rotation = shake_r2.transform.rotation = originRotation * Quaternion.Euler(0, 0, UnityEngine.Random.Range(-intensity, intensity));
+            intensity -= shake_decay;
+            yield return null;
+        }
+        // The egg breaks and the new egg appears; the next click collects it.
+        eggBoomEff.SetActive(true);
+        SoundManager.instance.PlayingSound(SoundManager.SoundType.SOUND_EGG_APPEAR);
+        waitForCollectEgg = true;
+        while (waitForCollectEgg)
+        {
+            yield return null;
+        }
+        eggBoomEff.SetActive(false);
+        // The egg book shows it as Prefabs/Egg_<charType>. One more hatched egg raises the next
+        // egg's total, and the egg gauge starts again from empty.
+        GameData.curPlayer.eggList.Add(GameData.curPlayer.mPet.charType);
+        GameData.curPlayer.mPet.eggHatchedCnt++;
+        GameData.curPlayer.mPet.eggEnergy = 0;
+        InitFunEnergy();
+        GameData.Save(false, null);
     }
 
     /// <summary>

@@ -135,7 +135,7 @@ public class UISave : UIBaseWindow
                 {
                     Debug.Log("存档文件损坏！");
                 }
-                else if (GameData.dataState == GameData.DataState.Valid)
+                else if (GameData.dataState == GameData.DataState.Normal)
                 {
                     Debug.Log("存档读取成功！");
 
@@ -344,7 +344,7 @@ public class UISave : UIBaseWindow
                 {
                     Debug.Log("存档文件损坏！");
                 }
-                else if (GameData.dataState == GameData.DataState.Valid)
+                else if (GameData.dataState == GameData.DataState.Normal)
                 {
                     Debug.Log("存档读取成功！");
 
