@@ -210,6 +210,7 @@ public class UIBleConnect : UIBaseWindow, IView
         2,
         (System.Action)(() =>
         {
+            GameData.curPlayer = null;
             UIManager.GetInstance().ShowWindow(WindowID.WindowID_Save, new ShowWindowData());
             PlatformTools.StopBLEScan();
             PlatformTools.DisconnectBle();

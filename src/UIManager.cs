@@ -56,6 +56,12 @@ public class UIManager : MonoBehaviour
 
     void Awake()
     {
+        // StartScene loaded again: the kept UI root stays, the new one goes.
+        if (instance != null && instance != this)
+        {
+            Destroy(transform.root.gameObject);
+            return;
+        }
         instance = this;
         if (windowRoot == null)
         {

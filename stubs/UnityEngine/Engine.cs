@@ -147,19 +147,14 @@ namespace UnityEngine
 
         static void EndOfFrame()
         {
+            DestroyDue();
             inEndOfFrame = true;
             foreach (Coroutine co in coroutines.ToArray())
             {
                 if (!co.done && co.atEndOfFrame && co.readyFrame <= Time.frameCount) Advance(co);
             }
             inEndOfFrame = false;
-            for (int guard = 0; guard < 100; guard++)
-            {
-                var due = pendingDestroy.FindAll(p => p.Value <= Time.now + Eps);
-                if (due.Count == 0) break;
-                pendingDestroy.RemoveAll(p => p.Value <= Time.now + Eps);
-                foreach (var p in due) DestroyNow(p.Key);
-            }
+            DestroyDue();
             if (pendingScene != null)
             {
                 string name = pendingScene;
@@ -174,6 +169,17 @@ namespace UnityEngine
             }
             coroutines.RemoveAll(c => c.done);
             scripts.RemoveAll(s => s.destroyed);
+        }
+
+        static void DestroyDue()
+        {
+            for (int guard = 0; guard < 100; guard++)
+            {
+                var due = pendingDestroy.FindAll(p => p.Value <= Time.now + Eps);
+                if (due.Count == 0) break;
+                pendingDestroy.RemoveAll(p => p.Value <= Time.now + Eps);
+                foreach (var p in due) DestroyNow(p.Key);
+            }
         }
 
         internal static void RequestScene(string name, AsyncOperation op)

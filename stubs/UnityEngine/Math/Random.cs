@@ -19,15 +19,5 @@ namespace UnityEngine
                 return v;
             }
         }
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                Vector2 v;
-                do v = new Vector2(Range(-1f, 1f), Range(-1f, 1f));
-                while (v.sqrMagnitude > 1f);
-                return v;
-            }
-        }
     }
 }

@@ -23,7 +23,6 @@ namespace UnityEngine
         public float depth;
         public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
         public int cullingMask = -1;
-        public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
 
         // First enabled camera tagged MainCamera, else the first enabled one.
         public static Camera main

@@ -18,8 +18,6 @@ namespace UnityEngine
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
         public Vector2 deltaPosition { get; set; }
-        public float deltaTime { get; set; }
-        public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
     }
 
@@ -44,9 +42,7 @@ namespace UnityEngine
         static Vector2 frameDelta;
         static Vector3 mousePos;
         static bool mouseDown, mouseUp;
-        static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
-        static readonly HashSet<KeyCode> up = new HashSet<KeyCode>();
 
         public static int touchCount
         {
@@ -78,26 +74,13 @@ namespace UnityEngine
             {
                 case "Mouse X": return frameDelta.x * MouseSensitivity;
                 case "Mouse Y": return frameDelta.y * MouseSensitivity;
-                case "Horizontal":
-                case "Vertical":
-                    return 0f;
             }
             throw new ArgumentException("Input Axis " + axisName + " is not setup.");
-        }
-
-        public static bool GetKey(KeyCode key)
-        {
-            return held.Contains(key);
         }
 
         public static bool GetKeyDown(KeyCode key)
         {
             return down.Contains(key);
-        }
-
-        public static bool GetKeyUp(KeyCode key)
-        {
-            return up.Contains(key);
         }
 
         public static bool GetMouseButton(int button)
@@ -131,7 +114,6 @@ namespace UnityEngine
         internal static void BeginFrame()
         {
             down.Clear();
-            up.Clear();
             mouseDown = mouseUp = false;
             frameDelta = Vector2.zero;
             if (fingerDown)
@@ -144,7 +126,6 @@ namespace UnityEngine
                 {
                     finger.phase = TouchPhase.Stationary;
                     finger.deltaPosition = Vector2.zero;
-                    finger.deltaTime = Time.deltaTime;
                 }
             }
         }
@@ -152,7 +133,7 @@ namespace UnityEngine
         internal static void Touch(Vector2 position)
         {
             fingerDown = true;
-            finger = new Touch { fingerId = 0, position = position, tapCount = 1, phase = TouchPhase.Began };
+            finger = new Touch { fingerId = 0, position = position, phase = TouchPhase.Began };
             mousePos = new Vector3(position.x, position.y, 0f);
             mouseDown = true;
         }
@@ -183,18 +164,10 @@ namespace UnityEngine
             mouseUp = true;
         }
 
+        // A key pressed for this frame.
         internal static void PressKey(KeyCode key)
         {
-            held.Add(key);
             down.Add(key);
-        }
-
-        internal static void ReleaseKey(KeyCode key)
-        {
-            if (held.Remove(key))
-            {
-                up.Add(key);
-            }
         }
 
         internal static void Reset()
@@ -204,9 +177,7 @@ namespace UnityEngine
             frameDelta = Vector2.zero;
             mousePos = Vector3.zero;
             mouseDown = mouseUp = false;
-            held.Clear();
             down.Clear();
-            up.Clear();
         }
     }
 }

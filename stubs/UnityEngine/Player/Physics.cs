@@ -26,11 +26,6 @@ namespace UnityEngine
         {
             return origin + dir * distance;
         }
-
-        public override string ToString()
-        {
-            return "Origin: " + origin + ", Dir: " + dir;
-        }
     }
 
     public struct RaycastHit
@@ -76,25 +71,6 @@ namespace UnityEngine
         public static int NameToLayer(string layerName)
         {
             return string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(names, layerName);
-        }
-
-        public static string LayerToName(int layer)
-        {
-            return layer >= 0 && layer < names.Length ? names[layer] : "";
-        }
-
-        public static int GetMask(params string[] layerNames)
-        {
-            int m = 0;
-            foreach (string n in layerNames)
-            {
-                int layer = NameToLayer(n);
-                if (layer >= 0)
-                {
-                    m |= 1 << layer;
-                }
-            }
-            return m;
         }
     }
 

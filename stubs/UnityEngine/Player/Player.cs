@@ -568,8 +568,6 @@ namespace UnityEngine
                 yield break;
             }
             Input.PressKey(key);
-            yield return null;
-            Input.ReleaseKey(key);
         }
 
         static IEnumerator TypeText(string text)
