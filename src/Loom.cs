@@ -19,6 +19,12 @@ public class Loom : MonoBehaviour
     private static int mainThreadId;
     private static readonly List<Action> actions = new List<Action>();
     private static readonly List<DelayedItem> delayed = new List<DelayedItem>();
+    private static int running;
+
+    /// <summary>
+    /// When frames run faster than real time (PLAYER_FAST, tests), each frame first waits for the running jobs.
+    /// </summary>
+    public static bool waitForWorkers = Environment.GetEnvironmentVariable("PLAYER_FAST") == "1";
 
     public static bool IsMainThread
     {
@@ -67,6 +73,7 @@ public class Loom : MonoBehaviour
     public static void RunAsync(Action action)
     {
         Initialize();
+        Interlocked.Increment(ref running);
         ThreadPool.QueueUserWorkItem(state =>
         {
             try
@@ -77,12 +84,20 @@ public class Loom : MonoBehaviour
             {
                 Debug.LogException(e);
             }
+            finally
+            {
+                Interlocked.Decrement(ref running);
+            }
         });
     }
 
     void Update()
     {
         mainThreadId = Thread.CurrentThread.ManagedThreadId;
+        while (waitForWorkers && Volatile.Read(ref running) > 0)
+        {
+            Thread.Sleep(1);
+        }
         List<Action> toRun;
         lock (actions)
         {

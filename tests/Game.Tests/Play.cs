@@ -18,6 +18,7 @@ static class Play
     static Play()
     {
         HttpClient.DefaultProxy = new ProxyByPort();
+        Loom.waitForWorkers = true;
     }
 
     class ProxyByPort : IWebProxy

@@ -716,6 +716,7 @@ namespace UnityEngine
         static string Describe(GameObject go)
         {
             StringBuilder sb = new StringBuilder();
+            if (go.transform.localScale != Vector3.one) sb.Append(" scale=").Append(go.transform.localScale);
             foreach (Component c in go.GetComponents<Component>())
             {
                 if (c is UILabel label)
@@ -725,6 +726,7 @@ namespace UnityEngine
                 else if (c is UISprite sprite)
                 {
                     sb.Append(" sprite=").Append(sprite.spriteName);
+                    if (sprite.alpha < 1f) sb.Append(" alpha=").Append(sprite.alpha.ToString("0.##", CultureInfo.InvariantCulture));
                 }
                 else if (c is UITexture tex)
                 {
