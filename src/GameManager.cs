@@ -92,11 +92,11 @@ public class GameManager : MonoBehaviour
 
     #region app状态处理
 
-    private void OnApplicationPause()
+    private void OnApplicationPause(bool pause)
     {
         if (GameData.isPetConnect) GA.ProfileSignOff();
         Facade.Instance.SendMessageCommand(NotiConst.APP_PAUSE);
-        if (GameData.curPlayer != null)
+        if (pause && GameData.curPlayer != null)
             GameData.curPlayer.OfflineTime = System.DateTime.Now;
     }
     private void OnApplicationFocus()

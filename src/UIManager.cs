@@ -129,7 +129,7 @@ public class UIManager : MonoBehaviour
     /// </summary>
     public void HideWindow(WindowID id, Action onComplete)
     {
-        if (!shownWindows.Remove(id))
+        if (!IsShown(id))
         {
             if (onComplete != null)
             {
@@ -137,6 +137,7 @@ public class UIManager : MonoBehaviour
             }
             return;
         }
+        shownWindows.Remove(id);
         allWindows[id].HideWindow(onComplete);
     }
 
@@ -167,13 +168,18 @@ public class UIManager : MonoBehaviour
             }
             return;
         }
-        for (int i = shownWindows.Count - 1; i >= 0; i--)
+        WindowID[] shown = shownWindows.ToArray();
+        for (int i = shown.Length - 1; i >= 0; i--)
         {
-            WindowData wd = allWindows[shownWindows[i]].windowData;
+            if (!IsShown(shown[i]))
+            {
+                continue;
+            }
+            WindowData wd = allWindows[shown[i]].windowData;
             if (wd.windowType != UIWindowType.Fixed
                 && (wd.windowType == UIWindowType.PopUp || wd.showMode == UIWindowShowMode.NeedBack))
             {
-                HideWindow(shownWindows[i]);
+                HideWindow(shown[i]);
                 return;
             }
         }
@@ -273,8 +279,12 @@ public class UIManager : MonoBehaviour
         List<WindowID> hidden = new List<WindowID>();
         foreach (WindowID id in shownWindows.ToArray())
         {
+            if (id == except || !IsShown(id))
+            {
+                continue;
+            }
             UIBaseWindow window = allWindows[id];
-            if (id == except || window == null || window.windowData.windowType == UIWindowType.Fixed)
+            if (window.windowData.windowType == UIWindowType.Fixed)
             {
                 continue;
             }
@@ -290,6 +300,7 @@ public class UIManager : MonoBehaviour
         shownWindows.Remove(id);
         shownWindows.Add(id);
         lastData[id] = data;
+        window.gameObject.SetActive(true);
         window.ResetWindow(data);
         window.ShowWindow();
         ApplyDepth(window);

@@ -98,7 +98,7 @@ public class UISetting : UIBaseWindow
 		Dictionary<string,object> _dic = new Dictionary<string, object>();
 		_dic.Add("action","check_update_firmware");
 		_dic.Add("firmware_version","1."+version);
-		HttpHelper.Request("http://203.0.113.188:6909/firmware/adminfunc.php",
+		HttpHelper.Request(Environment.GetEnvironmentVariable("FIRMWARE_SERVER_URL") ?? "http://203.0.113.188:6909/firmware/adminfunc.php",
 				MethodTypeInfo.POST,_dic ,
 				delegate(System.Object obj){
 					if (obj == null || obj.ToString() == string.Empty || obj.ToString() == "error")

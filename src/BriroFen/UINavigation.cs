@@ -87,6 +87,7 @@ namespace BriroFen
                 int type = ((int)array[0]);
                 if (array.Length>2)
                 {
+                    GameUtility.FindDeepChild(gameObject, "navigate/title").gameObject.SetActive(true);
                     GameUtility.FindDeepChild<UILabel>(gameObject, "navigate/title").text = ((string)array[2]);
                 }
                 else

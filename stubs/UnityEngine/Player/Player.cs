@@ -35,6 +35,7 @@ namespace UnityEngine
             bool fast = Environment.GetEnvironmentVariable("PLAYER_FAST") == "1";
             blockForInput = fast;
             Hook();
+            FirmwareServer.FromEnvironment(); // FIRMWARE_SERVER=VERSION[,FILE]: the firmware server stand-in
             Engine.LoadFirstScene("StartScene");
             new Thread(ReadInput) { IsBackground = true }.Start();
             Stopwatch clock = Stopwatch.StartNew();
