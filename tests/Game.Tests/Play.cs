@@ -31,6 +31,7 @@ static class Play
     // A fresh start; keepData starts again on the same save folder (a restart of the app).
     public static string Start(bool keepData = false)
     {
+        Engine.Step(2); // the last run's saves finish first
         Engine.Reset();
         Player.Reset();
         ResetStatics();

@@ -4,9 +4,9 @@ using Xunit;
 
 public class SaveTests
 {
-    const string Uid = "A1B2C3D4";
+    internal const string Uid = "A1B2C3D4";
 
-    static string Toy(string reply)
+    internal static string Toy(string reply)
     {
         return Play.Do("native InternalMsgManager GetBleStatus " + reply, "wait 0.5");
     }
@@ -23,14 +23,14 @@ public class SaveTests
     }
 
     // The toy connects and answers its uid (type 04) and character (type 02).
-    static string Connect(string uid)
+    internal static string Connect(string uid)
     {
         return Toy("true") + Play.Do("wait 2") + Toy("nfcstatus550400" + uid + "02000000000000000000000000")
             + Toy("nfcstatus5502000002010203040506000000000000000000");
     }
 
     // A new pet in slot 1: head 3, name "AT", its voice recorded; ends on the main screen.
-    static void NewPet()
+    internal static void NewPet()
     {
         ToSaves();
         Play.Do("tap Grid/1/btnCreate", "wait 1", "tap content/btnRight", "wait 1", "tap Grid/3", "wait 2.5");
