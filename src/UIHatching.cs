@@ -205,7 +205,7 @@ public class UIHatching : UIBaseWindow
         pageObj.transform.localPosition -= new Vector3(0f, pageObj.transform.localPosition.y - (1280f / GameDefine.ratio * 0.5f + pageObj.GetComponentInChildren<UISprite>().height * 0.5f));
         // Places the scrollbar at y = -(640/ratio + sprite height + 50). The tween raises it to 43
         // - 640/ratio.
-        scrollBar.transform.localPosition -= new Vector3(0f, scrollBar.transform.localPosition.y + 640f / GameDefine.ratio + scrollBar.GetComponentInChildren<UISprite>().height + 50);
+        scrollBar.transform.localPosition -= new Vector3(0f, scrollBar.transform.localPosition.y + 640f / GameDefine.ratio + scrollBar.GetComponentInChildren<UISprite>(true).height + 50);
 
         if (!showInit)
         {

@@ -209,7 +209,7 @@ public class UISetting : UIBaseWindow
 			int size = 0;
 			bool isFileOpen = false;
 			System.IO.FileStream fs = System.IO.File.OpenRead(path);
-			totalPkNum = fs.Length / 16;
+			totalPkNum = fs.Length / 16 + 1;
 			isFileOpen = true;
 			yield return new WaitForSeconds(3.0f);
 			PlatformTools.StartSendBLECommand("5530".PadRight(32,'0'));

@@ -14,7 +14,6 @@ public class FirmwareServer
     public readonly string Version;
     public readonly byte[] Firmware;
     public readonly string Root;
-    public int Requests;
     readonly HttpListener listener = new HttpListener();
 
     public FirmwareServer(string version, byte[] file)
@@ -68,7 +67,6 @@ public class FirmwareServer
 
     void Answer(HttpListenerRequest req, HttpListenerResponse res)
     {
-        Interlocked.Increment(ref Requests);
         if (req.Url.AbsolutePath.EndsWith("/adminfunc.php") && req.HttpMethod == "POST")
         {
             NameValueCollection form = ParseForm(new StreamReader(req.InputStream).ReadToEnd());

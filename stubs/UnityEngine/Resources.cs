@@ -37,7 +37,7 @@ namespace UnityEngine
             { ".xml", "TextAsset" }, { ".txt", "TextAsset" }, { ".bytes", "TextAsset" }, { ".json", "TextAsset" },
             { ".png", "Texture2D" }, { ".jpg", "Texture2D" }, { ".tga", "Texture2D" },
             { ".wav", "AudioClip" }, { ".mp3", "AudioClip" }, { ".ogg", "AudioClip" },
-            { ".mat", "Material" }
+            { ".mat", "Material" }, { ".anim", "AnimationClip" }
         };
 
         internal static void ClearCache()

@@ -136,7 +136,7 @@ public class MenuTests
         }
         Assert.Equal("34 toy34, 30 grey toy30, 31 grey toy31, 32 grey toy32, 35 grey toy35,", toys.Trim());
 
-        GameObject info = Play.Find("UIToyBox/info");
+        GameObject info = Play.Find("UIToyBox").transform.Find("info").gameObject;
         Play.Do("tap Grid/30", "wait 1");
         Assert.False(info.activeSelf);
         Play.Do("tap Grid/34", "wait 1");
@@ -200,14 +200,21 @@ public class MenuTests
         Assert.Equal("1/1", Play.Find("PageBg/PageLabel").GetComponent<UILabel>().text);
         Assert.Null(Play.Find("UIHatching/ScrollBar"));
         Assert.Equal("305----", Stands(0));
-        Assert.Equal(1, Jumping(0));
+        // Page 0 starts jumping when filled and again when centred: one or two eggs jump at once.
+        Assert.InRange(Jumping(0), 1, 2);
         int still = 1;
         while (Jump(0, still).isPlaying) still++;
         Play.Do("tap UIHatching/ScrollView/Grid/EggPageItem/" + still + "/EggContainer");
         Assert.True(Jump(0, still).IsPlaying("jump egg"));
-        Assert.Equal(2, Jumping(0));
-        Play.Do("wait 20");
-        Assert.Equal(3, Jumping(0));
+        // Every 1-2 s a kept egg whose jump is over is picked to jump again.
+        Play.Do("wait 1.5");
+        int jumps = 0;
+        for (int t = 0; t < 40; t++)
+        {
+            Play.Do("wait 0.5");
+            jumps += Jumping(0);
+        }
+        Assert.InRange(jumps, 10, 40);
 
         Play.Do("tap navigate/btnBack", "wait 1");
         Assert.True(Shown("WindowID_Main"));
@@ -229,6 +236,7 @@ public class MenuTests
             new { eggs = 14, pages = new[] { "0123450", "1234501" } },
             new { eggs = 16, pages = new[] { "0123450", "1234501", "23-----" } },
         };
+        // Each case opens the book again; after a one-page book (its scroll bar hidden) that once threw in ResetWindow.
         foreach (var c in cases)
         {
             Play.Do("tap navigate/btnBack", "wait 1");
@@ -244,6 +252,6 @@ public class MenuTests
         Assert.Equal(0, Jumping(1));
         Play.Do("drag UIHatching/ScrollView -1200 0", "wait 2");
         Assert.Equal("2/3", Play.Find("PageBg/PageLabel").GetComponent<UILabel>().text);
-        Assert.Equal(1, Jumping(1));
+        Assert.True(Jumping(1) > 0);
     }
 }

@@ -25,7 +25,7 @@ static class Play
     {
         public ICredentials Credentials { get; set; }
         public Uri GetProxy(Uri destination) { return new Uri("http://127.0.0.1:" + ProxyPort); }
-        public bool IsBypassed(Uri host) { return false; }
+        public bool IsBypassed(Uri host) { return host.IsLoopback; }
     }
 
     // A fresh start; keepData starts again on the same save folder (a restart of the app).

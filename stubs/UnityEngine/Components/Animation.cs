@@ -3,29 +3,32 @@ namespace UnityEngine
 {
     public class AnimationClip : Object
     {
+        public float length = 1f;
     }
 
-    // No time model: a started clip counts as playing until Stop.
+    // A started clip counts as playing for its length (nothing moves).
     public class Animation : Behaviour
     {
         public AnimationClip clip;
         private string playingName;
+        private float endTime;
 
         public bool isPlaying
         {
-            get { return playingName != null; }
+            get { return playingName != null && Time.time < endTime; }
         }
 
         public bool Play()
         {
             if (clip == null) return false;
             playingName = clip.name;
+            endTime = Time.time + clip.length;
             return true;
         }
 
         public bool IsPlaying(string name)
         {
-            return playingName != null && playingName == name;
+            return isPlaying && playingName == name;
         }
 
         public void Stop()
