@@ -37,6 +37,11 @@ public class FirmwareServer
         string spec = Environment.GetEnvironmentVariable("FIRMWARE_SERVER");
         if (string.IsNullOrEmpty(spec))
         {
+            // No server: the game's address still points at this machine, where nothing answers.
+            if (Environment.GetEnvironmentVariable("FIRMWARE_SERVER_URL") == null)
+            {
+                Environment.SetEnvironmentVariable("FIRMWARE_SERVER_URL", "http://127.0.0.1:1/firmware/adminfunc.php");
+            }
             return null;
         }
         string[] parts = spec.Split(new[] { ',' }, 2);
