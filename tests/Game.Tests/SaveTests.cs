@@ -96,6 +96,9 @@ public class SaveTests
         Assert.Contains("[window WindowID_BleConnect]", Play.Screen());
         Connect("FFFFFFFF");
         Assert.Equal("请连接与存档相对应的宠物", Tip());
+        Play.Do("native InternalMsgManager GetBleStatus false", "wait 2");
+        Assert.Contains("[window WindowID_Save]", Play.Screen());
+        Assert.Null(GameData.curPlayer);
 
         Play.Start(keepData: true);
         Play.Do("tap UIStart/btnStart", "wait 2", "tap Grid/1/Name", "wait 1.5");
