@@ -320,22 +320,10 @@ namespace UnityEngine
 
         static IEnumerator Tap(string path)
         {
-            GameObject go = Target(path);
-            if (go == null)
-            {
-                yield break;
-            }
-            if (Input.FingerDown)
-            {
-                LiftFinger();
-                yield return null;
-            }
-            PutFinger(go);
-            yield return null;
-            LiftFinger();
+            return Press(path, true);
         }
 
-        static IEnumerator Press(string path)
+        static IEnumerator Press(string path, bool thenLift = false)
         {
             GameObject go = Target(path);
             if (go == null)
@@ -348,6 +336,11 @@ namespace UnityEngine
                 yield return null;
             }
             PutFinger(go);
+            if (thenLift)
+            {
+                yield return null;
+                LiftFinger();
+            }
         }
 
         static IEnumerator TouchAt(Vector2 point)
