@@ -305,6 +305,8 @@ public class UISetting : UIBaseWindow
 				byte[] pbuf = new byte[caclen];
 				fs.Seek(0,System.IO.SeekOrigin.Begin);
 				fs.Read(pbuf, 0, (int)flen);
+				fs.Close ();
+				isFileOpen = false;
 				for (int i=0;i<caclen - flen;i++)
 					pbuf[flen + i] = 0;
 				Crc32 crc = new Crc32();		

@@ -78,6 +78,7 @@ namespace Vuforia
                 component.enabled = true;
             
             Debug.Log("Trackable " + mTrackableBehaviour.TrackableName + " found");
+            Facade.Instance.SendMessageCommand(NotiConst.AR_TARGET_FOUND);
         }
 
 
@@ -101,6 +102,7 @@ namespace Vuforia
                 component.enabled = false;
             
             Debug.Log("Trackable " + mTrackableBehaviour.TrackableName + " lost");
+            Facade.Instance.SendMessageCommand(NotiConst.AR_TARGET_LOST);
         }
 
         #endregion // PRIVATE_METHODS

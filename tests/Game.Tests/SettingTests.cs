@@ -97,6 +97,15 @@ public class SettingTests
         Play.Do("wait 1");
         Assert.True(Play.Find("Pan/content").activeInHierarchy);
         Assert.Null(Play.Find("Pan/updateProgress"));
+        // A second update in the same run goes the same way.
+        AndroidJavaObject.Calls.Clear();
+        Play.Do("tap btnFirmwareUpdate");
+        SaveTests.Toy(string.Format(VersionReply, 3));
+        SendToToy();
+        Play.WaitFor(() => Sent("553208") > 0, 15);
+        Assert.Equal(51, Sent("553111"));
+        SaveTests.Toy("nfcstatus5532000000000000000000000000000000000000");
+        Assert.Equal("固件更新成功", Desc());
         server.Stop();
     }
 
