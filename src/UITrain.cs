@@ -15,6 +15,7 @@ public class UITrain : UIBaseWindow
         base.InitWindowOnAwake();
 
         InitWindowData();
+        RegisterMessage(this, "PetCharLevelUp");
         grid = GameUtility.FindDeepChild<UIGrid>(gameObject, "Scroll View/Grid");
         btnBack = GameUtility.FindDeepChild(gameObject, "BtnBack").gameObject;
         UIEventListener.Get(btnBack).onClick = (UIEventListener.VoidDelegate)

@@ -43,6 +43,8 @@ public class TrainTests
         Assert.Equal("等级7解锁 grey", Row(3));
         Play.Do("tap Grid/3/btn", "wait 1");
         Assert.False(Shown("WindowID_Train_Info"));
+        SaveTests.Toy("nfcstatus5505000002070000000000000000000000000000"); // the toy says: level 7
+        Assert.Equal(GameDefine.TrainingDesc[3], Row(3));
         Play.Do("tap UITrain/BtnBack", "wait 1");
         Assert.False(Shown("WindowID_Train"));
         Assert.True(Shown("WindowID_Main"));
