@@ -38,9 +38,9 @@ public class UITrain_Progress : UIBaseWindow
             ((go) =>
             {
                 UIManager.GetInstance().ReturnWindow();
-                // The back button sends the 55250200 command with the type byte, padded with zeros
-                // to 40 hex characters.
-                PlatformTools.StartSendBLECommand("55250200" + string.Format("{0:X2}", (int)type).PadRight(32, '0'));
+                // The back button sends the 55250200 command with the training's command byte, padded
+                // with zeros to 40 hex characters.
+                PlatformTools.StartSendBLECommand("55250200" + string.Format("{0:X2}", GetBleCmdByType(type)).PadRight(32, '0'));
             });
     }
 

@@ -86,19 +86,19 @@ public class TrainTests
     public void ThreeSuccessesFromTheToyFinishTheTrainingAndBackStopsIt()
     {
         SaveTests.NewPet();
-        Play.Do("tap BtnPan/Menu/BtnTrain", "wait 1", "tap Grid/2/btn", "wait 1");
+        Play.Do("tap BtnPan/Menu/BtnTrain", "wait 1", "tap Grid/0/btn", "wait 1");
         AndroidJavaObject.Calls.Clear();
         Play.Do("tap BtnStart", "wait 1");
         Assert.True(Shown("WindowID_Train_Progress"));
-        Assert.Equal(new[] { "SendBleCommand 5525020302000000000000000000000000000000" }, AndroidJavaObject.Calls);
-        Assert.Equal("请抱起你的小恰比，对着它说'睡觉'", Play.Find("Di/LabelBg/Label").GetComponent<UILabel>().text);
+        Assert.Equal(new[] { "SendBleCommand 5525020301000000000000000000000000000000" }, AndroidJavaObject.Calls);
+        Assert.EndsWith("'" + GameDefine.TrainingTypeNames[0] + "'", Play.Find("Di/LabelBg/Label").GetComponent<UILabel>().text);
         Play.Do("tap UITrain_Progress/BtnBack", "wait 1");
-        Assert.Contains("SendBleCommand 5525020002000000000000000000000000000000", AndroidJavaObject.Calls);
+        Assert.Contains("SendBleCommand 5525020001000000000000000000000000000000", AndroidJavaObject.Calls);
         Assert.False(Shown("WindowID_Train_Progress"));
         Assert.True(Shown("WindowID_Train_Info"));
 
-        Play.Do("tap UITrain_Info/BtnBack", "wait 1", "tap Grid/0/btn", "wait 1", "tap BtnStart", "wait 1");
-        Assert.Contains("SendBleCommand 5525020301000000000000000000000000000000", AndroidJavaObject.Calls);
+        Play.Do("tap UITrain_Info/BtnBack", "wait 1", "tap Grid/2/btn", "wait 1", "tap BtnStart", "wait 1");
+        Assert.Contains("SendBleCommand 5525020302000000000000000000000000000000", AndroidJavaObject.Calls);
         Success(0);
         Assert.True(Active("UITrain_Progress/Content/radio1/gou"));
         Assert.False(Active("UITrain_Progress/Content/radio2/gou"));
@@ -108,7 +108,7 @@ public class TrainTests
         Success(2);
         Assert.True(Active("UITrain_Progress/Content/radio3/gou"));
         Assert.True(Active("WordEffPan"));
-        Assert.Contains("SendBleCommand 5525020001000000000000000000000000000000", AndroidJavaObject.Calls);
+        Assert.Contains("SendBleCommand 5525020002000000000000000000000000000000", AndroidJavaObject.Calls);
         Play.Do("wait 3");
         Assert.Contains("SendBleCommand 5501012F00000000000000000000000000000000", AndroidJavaObject.Calls);
         Assert.True(Shown("WindowID_Main"));
@@ -119,6 +119,6 @@ public class TrainTests
         Play.Do("tap UIStart/btnStart", "wait 2", "tap Grid/1/Name", "wait 1.5");
         SaveTests.Connect(SaveTests.Uid);
         Play.Do("wait 2", "tap BtnPan/Menu/BtnTrain", "wait 1");
-        Assert.Equal("让恰比学会回应“你好” done", Row(0));
+        Assert.Equal("让恰比在你的命令下“睡觉”吧 done", Row(2));
     }
 }
