@@ -189,6 +189,8 @@ public class ToiletTests
             Play.Find("BtnToilet/energyPro").GetComponent<UISlider>().value, 1);
         GameData.Load();
         Assert.Equal(gain, GameData.curPlayer.mPet.energyList[3]);
+        Play.Do("wait 7200"); // the toilet need falls again two hours on
+        Assert.True(GameData.curPlayer.mPet.energyList[3] < gain);
     }
 
     [Fact]
