@@ -82,7 +82,7 @@ public class MenuTests
         Play.Do("press content/Scroll View/Grid/1", "release", "wait 2");
         Assert.True(Shown("WindowID_Guide"));
         Play.Do("press content/Scroll View/Grid/2", "release", "wait 2");
-        // Closed, seen, and on into the activity: its way back is the navigation bar (the toilet scene comes later).
+        // Closed, seen, and on into the activity: its way back is the navigation bar.
         Assert.False(Shown("WindowID_Guide"));
         Assert.Equal(new[] { 0, 0, 0, 1 }, GameData.curPlayer.isWatchingTutoriaArr);
         Assert.True(Shown("WindowID_Navigation"));
