@@ -611,6 +611,12 @@ namespace UnityEngine
                 return null;
             }
             bool fromRoot = path.StartsWith("/");
+            // PATH#N: the Nth (from 1, in hierarchy order) of the objects PATH names, e.g. the copies of one list cell.
+            int nth = 0, hash = path.LastIndexOf('#');
+            if (hash > 0 && int.TryParse(path.Substring(hash + 1), out nth))
+            {
+                path = path.Substring(0, hash);
+            }
             string[] parts = path.Trim('/').Split('/');
             List<GameObject> found = new List<GameObject>();
             foreach (GameObject go in Engine.AllGameObjects)
@@ -619,6 +625,10 @@ namespace UnityEngine
                 {
                     found.Add(go);
                 }
+            }
+            if (nth > 0)
+            {
+                return nth <= found.Count ? found[nth - 1] : null;
             }
             if (found.Count > 1)
             {
