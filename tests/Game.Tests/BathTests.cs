@@ -1,0 +1,113 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The bath: the items and the pot, stirring, the bubble stage and the flush stage.
+public class BathTests
+{
+    const string OnBase = "nfcstatus5537000000000000000000000000000000000000";
+
+    // A new pet owning these bath items, its bath guide seen, into the bath window.
+    static void ToBath(params int[] owned)
+    {
+        SaveTests.NewPet();
+        GameData.curPlayer.isWatchingTutoriaArr[0] = 1;
+        GameData.curPlayer.bathItemList.AddRange(owned);
+        Play.Do("tap BtnBath");
+        SaveTests.Toy(OnBase);
+        Play.Do("wait 1");
+    }
+
+    static bool Shown(string path)
+    {
+        GameObject go = Play.Find(path);
+        return go != null && go.activeInHierarchy;
+    }
+
+    static bool Selected(int cell)
+    {
+        return Play.Find("Grid/BathItem#" + cell).transform.Find("select").gameObject.activeSelf;
+    }
+
+    // The grid's cells as "<icon>[:price|:locked]".
+    static string Cells()
+    {
+        Transform grid = Play.Find("BathItemSelect/bar/ScrollView/Grid").transform;
+        string s = "";
+        for (int i = 0; i < grid.childCount; i++)
+        {
+            Transform c = grid.GetChild(i);
+            s += " " + c.Find("icon").GetComponent<UISprite>().spriteName;
+            if (c.Find("unbuy").gameObject.activeSelf) s += ":" + c.Find("unbuy/Label").GetComponent<UILabel>().text;
+            if (c.Find("icon").GetComponent<UISprite>().color == Color.black) s += ":locked";
+        }
+        return s.Trim();
+    }
+
+    [Fact]
+    public void OpenListsOwnedThenBuyableThenLockedAndUnlocksWhatTheLevelAllows()
+    {
+        ToBath(54);
+        Assert.Contains("[window WindowID_Bath]", Play.Screen());
+        Assert.Equal("icon_50 icon_51 icon_52 icon_54 icon_53:50 icon_55:locked", Cells());
+        Assert.Equal(new[] { 54, 50, 51, 52 }, GameData.curPlayer.bathItemList.ToArray());
+        Assert.Equal(new[] { 53 }, GameData.curPlayer.unlckBathItemList.ToArray());
+        Assert.False(Shown("GuoPan/Item_1") || Shown("GuoPan/StirTips") || Shown("BG/Zhenfa1") || Shown("UIBath/Tips"));
+    }
+
+    [Fact]
+    public void BuyTakesTheCoinsAndSavesOrTellsTooFewCoinsAndCancelOrCloseShutTheBox()
+    {
+        ToBath();
+        Play.Do("tap Grid/BathItem#4", "wait 0.5");
+        Assert.Equal("50", Play.Find("BuyBox/content/Label/value").GetComponent<UILabel>().text);
+        Assert.Equal("是否花费50金购买薰衣草", Play.Find("BuyBox/content/Label/name").GetComponent<UILabel>().text);
+        Assert.Equal("icon_53", Play.Find("BuyBox/content/shopItem/img").GetComponent<UISprite>().spriteName);
+        Play.Do("tap BuyBox/content/btnBuy", "wait 0.5");
+        Assert.False(Shown("UIBath/BuyBox"));
+        Assert.Equal(950, GameData.curPlayer.coin);
+        Assert.Equal("icon_50 icon_51 icon_52 icon_53 icon_54:100 icon_55:locked", Cells());
+
+        GameData.curPlayer.coin = 10;
+        Play.Do("tap Grid/BathItem#5", "wait 0.5", "tap BuyBox/content/btnBuy", "wait 0.3");
+        Assert.True(Shown("UIBath/Tips"));
+        Assert.Equal(10, GameData.curPlayer.coin);
+        Play.Do("wait 1.5");
+        Assert.False(Shown("UIBath/Tips"));
+        Play.Do("tap Grid/BathItem#5", "wait 0.5", "tap BuyBox/content/btnCancel", "wait 0.5");
+        Assert.False(Shown("UIBath/BuyBox"));
+        Play.Do("tap Grid/BathItem#5", "wait 0.5", "tap BuyBox/content/btnClose", "wait 0.5");
+        Assert.False(Shown("UIBath/BuyBox"));
+
+        // The purchase is in the save: after a restart the pet still owns it.
+        Play.Start(keepData: true);
+        Play.Do("tap UIStart/btnStart", "wait 2", "tap Grid/1/Name", "wait 1.5");
+        Assert.Contains(53, GameData.curPlayer.bathItemList);
+    }
+    [Fact]
+    public void ChosenItemsDropIntoThePotTwoBringTheStirTipAndTheRuneCircleAndATapTakesOneOut()
+    {
+        ToBath(50, 51); // the wanted two are drawn from these
+        Play.Do("tap Grid/BathItem#1", "wait 0.1");
+        Assert.True(Shown("50"));
+        Play.Do("wait 0.4");
+        Assert.True(Shown("Effect_Spurting"));
+        Play.Do("wait 1");
+        Assert.False(Shown("50"));
+        Assert.Equal("icon_50", Play.Find("GuoPan/Item_1/Icon").GetComponent<UISprite>().spriteName);
+        Assert.False(Shown("GuoPan/Item_2") || Shown("GuoPan/StirTips") || Shown("BG/Zhenfa1"));
+
+        Play.Do("tap Grid/BathItem#2", "wait 1.5");
+        Assert.Equal("icon_51", Play.Find("GuoPan/Item_2/Icon").GetComponent<UISprite>().spriteName);
+        Assert.True(Shown("GuoPan/StirTips") && Shown("BG/Zhenfa1"));
+        Assert.True(Selected(1) && Selected(2));
+        // Both wanted: the mood is drawn from the all-right weights.
+        Assert.True(BathLogic.emotion >= ConfigData.Emotion.Happy);
+
+        Play.Do("tap Grid/BathItem#3", "wait 1.5"); // a third is refused
+        Assert.False(Selected(3));
+        Play.Do("tap Grid/BathItem#1", "wait 0.5");
+        Assert.Equal("icon_51", Play.Find("GuoPan/Item_1/Icon").GetComponent<UISprite>().spriteName);
+        Assert.False(Shown("GuoPan/Item_2") || Shown("GuoPan/StirTips") || Shown("BG/Zhenfa1"));
+    }
+}
