@@ -405,6 +405,11 @@ namespace UnityEngine
             invokes.RemoveAll(i => i.owner == owner && (method == null || i.method == method));
         }
 
+        internal static bool IsInvoking(MonoBehaviour owner, string method)
+        {
+            return invokes.Exists(i => i.owner == owner && i.method == method);
+        }
+
         static void RunInvokes()
         {
             foreach (InvokeEntry e in invokes.ToArray())

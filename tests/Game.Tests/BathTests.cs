@@ -24,6 +24,33 @@ public class BathTests
         return go != null && go.activeInHierarchy;
     }
 
+    // Two items in the pot, stirred until the sixth dot lights: the bubble stage starts.
+    static void Stir()
+    {
+        ToBath(50, 51);
+        Play.Do("tap Grid/BathItem#1", "wait 1.5", "tap Grid/BathItem#2", "wait 1.5");
+        Play.Do("press GuoPan/JiaoshiGun/JoyStick/bar", "move 300 0 1", "move 0 300 1", "move -300 0 1.2", "release");
+    }
+
+    // Stirred, scanned: the bubble window with its gun.
+    static void ToBubbles()
+    {
+        Stir();
+        Play.Do("wait 6", "ar found", "wait 3");
+    }
+
+    // All twelve bubbles on the pet: the flush window with its gun.
+    static void ToFlush()
+    {
+        ToBubbles();
+        Play.Do("press BubbleGun001", "wait 12", "release", "wait 5");
+    }
+
+    static int Sent(string command)
+    {
+        return AndroidJavaObject.Calls.Count(c => c == "SendBleCommand " + command);
+    }
+
     static bool Selected(int cell)
     {
         return Play.Find("Grid/BathItem#" + cell).transform.Find("select").gameObject.activeSelf;
@@ -109,5 +136,111 @@ public class BathTests
         Play.Do("tap Grid/BathItem#1", "wait 0.5");
         Assert.Equal("icon_51", Play.Find("GuoPan/Item_1/Icon").GetComponent<UISprite>().spriteName);
         Assert.False(Shown("GuoPan/Item_2") || Shown("GuoPan/StirTips") || Shown("BG/Zhenfa1"));
+    }
+
+    [Fact]
+    public void StirringLightsTheDotsOneByOneAndTheSixthStartsTheBubbleStage()
+    {
+        ToBath(50, 51);
+        Play.Do("tap Grid/BathItem#1", "wait 1.5", "tap Grid/BathItem#2", "wait 1.5");
+        Play.Do("press GuoPan/JiaoshiGun/JoyStick/bar", "move 300 0 1.2");
+        Assert.False(Shown("GuoPan/StirTips") || Shown("GuoPan/Item_1"));
+        Assert.Equal(2, Enumerable.Range(1, 6).Count(i => Shown("Zhenfa1/b" + i + "/b1")));
+        Play.Do("move 0 300 1", "move -300 0 1", "release");
+        Assert.Equal(6, Enumerable.Range(1, 6).Count(i => Shown("Zhenfa1/b" + i + "/b1")));
+        Assert.True(Shown("Effect_Boom"));
+        Play.Do("wait 6");
+        Assert.DoesNotContain("WindowID_Bath]", Play.Screen());
+        Assert.True(Shown("Camera/BubbleGun001"));
+        Assert.False(Shown("BubbleEnergyBall001"));
+        Assert.Contains("[window WindowID_Scan]", Play.Screen());
+        Play.Do("ar found", "wait 3");
+        Assert.Contains("[window WindowID_Bath_Bubble]", Play.Screen());
+    }
+
+    [Fact]
+    public void TheBubbleGunShootsOnATapAndOneASecondWhileHeldEachLandsOnThePetAndTheTwelfthEndsTheStage()
+    {
+        ToBubbles();
+        AndroidJavaObject.Calls.Clear();
+        Play.Do("tap BubbleGun001", "wait 3.5");
+        Assert.Equal(1, Sent("5501014700000000000000000000000000000000"));
+        Assert.Equal(Play.Find("ImageTarget/bubblePos_12").transform.position, Play.Find("Bubble001").transform.position);
+        Play.Do("press BubbleGun001", "wait 3.2", "release", "wait 3.5");
+        Assert.Equal(4, Sent("5501014700000000000000000000000000000000"));
+        Play.Do("press BubbleGun001", "wait 8.2", "release", "wait 3.2");
+        Assert.Equal(12, Sent("5501014700000000000000000000000000000000"));
+        Play.Do("tap BubbleGun001", "wait 3.5");
+        Assert.Equal(12, Sent("5501014700000000000000000000000000000000"));
+        Assert.Contains("[window WindowID_Bath_Flush]", Play.Screen());
+        Assert.DoesNotContain("WindowID_Bath_Bubble", Play.Screen());
+    }
+
+    [Fact]
+    public void TheDialSetsTheTemperatureTheJetPopsTheBubblesAndTheLastEndsTheBathWithItsGain()
+    {
+        ToFlush();
+        Play.Do("press Controller/di1/GameObject/Pan", "move -100 50", "wait 0.1");
+        Assert.Equal(5, BathLogic.instance.waterTemperature);
+        Assert.True(BathLogic.instance.effFog.activeSelf);
+        Play.Do("move 0 -100", "wait 0.1");
+        Assert.Equal(4, BathLogic.instance.waterTemperature);
+        Assert.False(BathLogic.instance.effFog.activeSelf);
+        Play.Do("move 100 0", "wait 0.1");
+        Assert.Equal(3, BathLogic.instance.waterTemperature);
+        Play.Do("move 100 50", "wait 0.1");
+        Assert.Equal(1, BathLogic.instance.waterTemperature);
+        Play.Do("move -100 0", "wait 0.1", "release");
+        Assert.Equal(4, BathLogic.instance.waterTemperature);
+
+        AndroidJavaObject.Calls.Clear();
+        int before = GameData.curPlayer.mPet.energyList[0];
+        Play.Do("touch FlushGun001");
+        Assert.True(Shown("FlushGun001/Water") && Shown("FlushGun001/Smoke"));
+        Assert.Equal(1, Sent("5501013900000000000000000000000000000000"));
+        Play.Do("wait 0.5");
+        Assert.False(Shown("Bubble001"));
+        // Both wanted items were chosen: the toy shows it liked (or loved) the bath.
+        Assert.Equal(1, Sent("5501011700000000000000000000000000000000") + Sent("5501011800000000000000000000000000000000"));
+        int gain = GameData.curPlayer.mPet.energyList[0] - before;
+        Assert.True(gain > 0);
+        Assert.True(Shown("WordEffPan"));
+        Play.Do("lift", "wait 3");
+        Assert.Contains("[window WindowID_Main]", Play.Screen());
+        Assert.True(EnergyDecreaseUtility.instance.IsInvoking("BathDecrease"));
+        float gauge = Play.Find("BtnBath/energyPro").GetComponent<UISlider>().value;
+        Play.Do("wait 10");
+        Assert.True(Play.Find("BtnBath/energyPro").GetComponent<UISlider>().value > gauge);
+    }
+
+    [Fact]
+    public void LosingTheTargetGoesBackToScanningAndEachBackReturnsAsItsCodeSays()
+    {
+        ToBubbles();
+        Play.Do("ar lost", "wait 1");
+        Assert.Contains("[window WindowID_Scan]", Play.Screen());
+        Play.Do("ar found", "wait 3");
+        Assert.Contains("[window WindowID_Bath_Bubble]", Play.Screen());
+        Play.Do("tap UIBath_Bubble/btnBack/btn", "wait 2");
+        Assert.Contains("[window WindowID_Bath]", Play.Screen());
+        Assert.False(Shown("Camera/BubbleGun001"));
+
+        Play.Do("tap Grid/BathItem#1", "wait 1.5", "tap Grid/BathItem#2", "wait 1.5");
+        Play.Do("press GuoPan/JiaoshiGun/JoyStick/bar", "move 300 0 1", "move 0 300 1", "move -300 0 1.2", "release");
+        Play.Do("wait 6", "ar found", "wait 3", "press BubbleGun001", "wait 12", "release", "wait 5");
+        Play.Do("tap UIBath_Flush/btnBack/btn", "wait 2");
+        Assert.Contains("[window WindowID_Bath]", Play.Screen());
+        Assert.False(Shown("FlushGun001"));
+
+        Play.Do("tap Grid/BathItem#1", "wait 1.5", "tap Grid/BathItem#2", "wait 1.5");
+        Play.Do("press GuoPan/JiaoshiGun/JoyStick/bar", "move 300 0 1", "move 0 300 1", "move -300 0 1.2", "release");
+        Play.Do("wait 6", "ar found", "wait 3", "press BubbleGun001", "wait 12", "release", "wait 5");
+        Play.Do("ar lost", "wait 1");
+        Assert.Contains("[window WindowID_Scan]", Play.Screen());
+        Play.Do("tap navigate/btnBack", "wait 2");
+        Assert.Contains("[window WindowID_Bath]", Play.Screen());
+        Play.Do("tap UIBath/btnBack/btn", "wait 2");
+        Assert.Contains("[window WindowID_Main]", Play.Screen());
+        Assert.True(EnergyDecreaseUtility.instance.IsInvoking("BathDecrease"));
     }
 }
