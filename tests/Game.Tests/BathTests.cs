@@ -166,9 +166,10 @@ public class BathTests
         Play.Do("tap BubbleGun001", "wait 3.5");
         Assert.Equal(1, Sent("5501014700000000000000000000000000000000"));
         Assert.Equal(Play.Find("ImageTarget/bubblePos_12").transform.position, Play.Find("Bubble001").transform.position);
+        // Held 3 s: three bubbles, and letting go is a tap too.
         Play.Do("press BubbleGun001", "wait 3.2", "release", "wait 3.5");
-        Assert.Equal(4, Sent("5501014700000000000000000000000000000000"));
-        Play.Do("press BubbleGun001", "wait 8.2", "release", "wait 3.2");
+        Assert.Equal(5, Sent("5501014700000000000000000000000000000000"));
+        Play.Do("press BubbleGun001", "wait 6.2", "release", "wait 3.2");
         Assert.Equal(12, Sent("5501014700000000000000000000000000000000"));
         Play.Do("tap BubbleGun001", "wait 3.5");
         Assert.Equal(12, Sent("5501014700000000000000000000000000000000"));
@@ -188,9 +189,9 @@ public class BathTests
         Assert.False(BathLogic.instance.effFog.activeSelf);
         Play.Do("move 100 0", "wait 0.1");
         Assert.Equal(3, BathLogic.instance.waterTemperature);
-        Play.Do("move 100 50", "wait 0.1");
+        Play.Do("move 100 50", "wait 0.1"); // right
         Assert.Equal(1, BathLogic.instance.waterTemperature);
-        Play.Do("move -100 0", "wait 0.1", "release");
+        Play.Do("move -200 -50", "wait 0.1", "release");
         Assert.Equal(4, BathLogic.instance.waterTemperature);
 
         AndroidJavaObject.Calls.Clear();
