@@ -24,31 +24,40 @@ public class BathTests
         return go != null && go.activeInHierarchy;
     }
 
-    // Two items in the pot, stirred until the sixth dot lights: the bubble stage starts.
-    static void Stir()
+    // Two items into the pot, stirred until the sixth dot lights, the target scanned: the bubble window with its gun.
+    static void StirAndScan()
     {
-        ToBath(50, 51);
         Play.Do("tap Grid/BathItem#1", "wait 1.5", "tap Grid/BathItem#2", "wait 1.5");
         Play.Do("press GuoPan/JiaoshiGun/JoyStick/bar", "move 300 0 1", "move 0 300 1", "move -300 0 1.2", "release");
-    }
-
-    // Stirred, scanned: the bubble window with its gun.
-    static void ToBubbles()
-    {
-        Stir();
         Play.Do("wait 6", "ar found", "wait 3");
     }
 
-    // All twelve bubbles on the pet: the flush window with its gun.
-    static void ToFlush()
+    static void ToBubbles()
     {
-        ToBubbles();
+        ToBath(50, 51);
+        StirAndScan();
+    }
+
+    // All twelve bubbles on the pet: the flush window with its gun.
+    static void ShootAll()
+    {
         Play.Do("press BubbleGun001", "wait 12", "release", "wait 5");
     }
 
     static int Sent(string command)
     {
         return AndroidJavaObject.Calls.Count(c => c == "SendBleCommand " + command);
+    }
+
+    // The bath energy: the gauge's points and the egg's, one egg point a full gauge.
+    static int Energy()
+    {
+        return GameData.curPlayer.mPet.energyList[0] + GameData.curPlayer.mPet.eggEnergy * GameData.GetChangeTotalValue(UIMain.FunType.Fun_Bath);
+    }
+
+    static float Gauge()
+    {
+        return Play.Find("BtnBath/energyPro").GetComponent<UISlider>().value;
     }
 
     static bool Selected(int cell)
@@ -180,7 +189,8 @@ public class BathTests
     [Fact]
     public void TheDialSetsTheTemperatureTheJetPopsTheBubblesAndTheLastEndsTheBathWithItsGain()
     {
-        ToFlush();
+        ToBubbles();
+        ShootAll();
         Play.Do("press Controller/di1/GameObject/Pan", "move -100 50", "wait 0.1");
         Assert.Equal(5, BathLogic.instance.waterTemperature);
         Assert.True(BathLogic.instance.effFog.activeSelf);
@@ -195,23 +205,27 @@ public class BathTests
         Assert.Equal(4, BathLogic.instance.waterTemperature);
 
         AndroidJavaObject.Calls.Clear();
-        int before = GameData.curPlayer.mPet.energyList[0];
+        int before = Energy();
         Play.Do("touch FlushGun001");
         Assert.True(Shown("FlushGun001/Water") && Shown("FlushGun001/Smoke"));
         Assert.Equal(1, Sent("5501013900000000000000000000000000000000"));
         Play.Do("wait 0.5");
         Assert.False(Shown("Bubble001"));
-        // Both wanted items were chosen: the toy shows it liked (or loved) the bath.
-        Assert.Equal(1, Sent("5501011700000000000000000000000000000000") + Sent("5501011800000000000000000000000000000000"));
-        int gain = GameData.curPlayer.mPet.energyList[0] - before;
-        Assert.True(gain > 0);
+        // Both wanted items were chosen: the toy shows it liked (or loved) the bath, and the gain follows the mood.
+        bool loved = BathLogic.emotion == ConfigData.Emotion.Vhappy;
+        Assert.Equal(1, Sent(loved ? "5501011800000000000000000000000000000000" : "5501011700000000000000000000000000000000"));
+        Assert.Equal(loved ? 36 : 33, Energy() - before);
         Assert.True(Shown("WordEffPan"));
         Play.Do("lift", "wait 3");
         Assert.Contains("[window WindowID_Main]", Play.Screen());
         Assert.True(EnergyDecreaseUtility.instance.IsInvoking("BathDecrease"));
-        float gauge = Play.Find("BtnBath/energyPro").GetComponent<UISlider>().value;
-        Play.Do("wait 10");
-        Assert.True(Play.Find("BtnBath/energyPro").GetComponent<UISlider>().value > gauge);
+        float gauge = Gauge(), most = gauge;
+        for (int i = 0; i < 40; i++)
+        {
+            Play.Do("wait 0.25");
+            most = Mathf.Max(most, Gauge());
+        }
+        Assert.True(most > gauge);
     }
 
     [Fact]
@@ -226,16 +240,14 @@ public class BathTests
         Assert.Contains("[window WindowID_Bath]", Play.Screen());
         Assert.False(Shown("Camera/BubbleGun001"));
 
-        Play.Do("tap Grid/BathItem#1", "wait 1.5", "tap Grid/BathItem#2", "wait 1.5");
-        Play.Do("press GuoPan/JiaoshiGun/JoyStick/bar", "move 300 0 1", "move 0 300 1", "move -300 0 1.2", "release");
-        Play.Do("wait 6", "ar found", "wait 3", "press BubbleGun001", "wait 12", "release", "wait 5");
+        StirAndScan();
+        ShootAll();
         Play.Do("tap UIBath_Flush/btnBack/btn", "wait 2");
         Assert.Contains("[window WindowID_Bath]", Play.Screen());
         Assert.False(Shown("FlushGun001"));
 
-        Play.Do("tap Grid/BathItem#1", "wait 1.5", "tap Grid/BathItem#2", "wait 1.5");
-        Play.Do("press GuoPan/JiaoshiGun/JoyStick/bar", "move 300 0 1", "move 0 300 1", "move -300 0 1.2", "release");
-        Play.Do("wait 6", "ar found", "wait 3", "press BubbleGun001", "wait 12", "release", "wait 5");
+        StirAndScan();
+        ShootAll();
         Play.Do("ar lost", "wait 1");
         Assert.Contains("[window WindowID_Scan]", Play.Screen());
         Play.Do("tap navigate/btnBack", "wait 2");
