@@ -250,8 +250,14 @@ public class MenuTests
         }
         // Dragging to the next page shows its number, and its eggs start jumping.
         Assert.Equal(0, Jumping(1));
-        Play.Do("drag UIHatching/ScrollView -1200 0", "wait 2");
+        Play.Do("drag UIHatching/ScrollView -1200 0");
+        int jumping = 0;
+        for (int i = 0; i < 20 && jumping == 0; i++)
+        {
+            Play.Do("wait 0.1"); // one egg of the page shown jumps every 1-2 s
+            jumping = Jumping(1);
+        }
         Assert.Equal("2/3", Play.Find("PageBg/PageLabel").GetComponent<UILabel>().text);
-        Assert.True(Jumping(1) > 0);
+        Assert.True(jumping > 0);
     }
 }
