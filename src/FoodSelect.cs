@@ -698,6 +698,8 @@ public class FoodSelect : MonoBehaviour
                                 }, false, true);
                             });
                         UIManager.GetInstance().HideWindow(WindowID.WindowID_Scan, null);
+                        // The scan's bar is still shown: hidden first, so it comes back with this back action.
+                        UIManager.GetInstance().HideWindow(WindowID.WindowID_Navigation);
 					  UIManager.GetInstance().ShowWindow(WindowID.WindowID_Navigation, new ShowWindowData((object)new object[]{0,
 						new Action(() => {
 							ARManager.instance.StopDeviceCamera();

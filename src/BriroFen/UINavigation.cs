@@ -105,7 +105,7 @@ namespace BriroFen
                 else if (type == 1)
                 {
                     kuang.SetActive(true);
-                    coin.GetComponentInChildren<UILabel>().text = GameData.curPlayer.coin.ToString();
+                    coin.GetComponentInChildren<UILabel>(true).text = GameData.curPlayer.coin.ToString();
                     coin.SetActive(true);
                 }
                 else if (type == 2)
