@@ -804,6 +804,8 @@ public class FoodSelect : MonoBehaviour
     {
         int fVal = CalcEnergyValue();
         GameData.SaveEnergy(UIMain.FunType.Fun_Feed, fVal);
+        ARManager.instance.StopDeviceCamera();
+        ARManager.instance.StopTrack();
         GameManager.Instance.LoadGameScene("MainScene", () => {
             UIManager.GetInstance().ShowWindow(WindowID.WindowID_Main, new ShowWindowData(new object[] { 2, fVal }));
             EnergyDecreaseUtility.instance.DoEnergyDecrease(UIMain.FunType.Fun_Feed);

@@ -207,6 +207,7 @@ public class FeedTests
         Assert.True(UIManager.GetInstance().energyStar.activeInHierarchy);
         Play.Do("wait 5");
         Assert.True(Shown("WindowID_Main"));
+        Assert.False(UIManager.GetInstance().waterMarkMask.activeSelf); // the AR camera is off
         int gain = GameData.curPlayer.mPet.energyList[1] - before;
         Assert.True(gain > 0);
         Assert.Equal(before + gain, Saved().mPet.energyList[1]);

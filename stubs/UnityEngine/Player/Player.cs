@@ -508,7 +508,7 @@ namespace UnityEngine
             bool camInView = false;
             foreach (Camera c in Camera.Enabled())
             {
-                if (!c.Sees(go))
+                if (!Shows(c, go))
                 {
                     continue;
                 }
@@ -546,7 +546,13 @@ namespace UnityEngine
         // An object NGUI sends events to: a widget under a UI root, or a collider seen by a camera that has a UICamera.
         static bool IsNguiTarget(GameObject go)
         {
-            return IsUI(go) || Camera.Enabled().Any(c => c.Sees(go) && c.GetComponent<UICamera>() != null);
+            return IsUI(go) || Camera.Enabled().Any(c => Shows(c, go) && c.GetComponent<UICamera>() != null);
+        }
+
+        // The camera renders the object: the UI root's camera renders the UI alone (NGUI's culling mask on the phone).
+        static bool Shows(Camera c, GameObject go)
+        {
+            return c.Sees(go) && (IsUI(go) || !IsUI(c.gameObject));
         }
 
         // --- keys, text, native messages ---
