@@ -67,6 +67,8 @@ public class GunLogic : MonoBehaviour
 		enterCure = false;
 		// Stopping by name only works because GunFloat is always started by name.
 		StopCoroutine("GunFloat");
+		// After a scene change the gun is gone with its scene: nothing to put away.
+		if (gun == null) return;
 		// Clearing onFinished keeps the reverse tween from re-running the ready callback and
 		// re-enabling the gun.
 		gun.GetComponent<TweenPosition>().onFinished.Clear();

@@ -174,7 +174,7 @@ public class UICure_Inject : UIBaseWindow
         case "LostARTarget":
 			// The Scan window reopens this window with null data, so the task list and progress
 			// survive a lost target.
-			UIManager.GetInstance().ShowWindow(WindowID.WindowID_Scan, new ShowWindowData(new System.Action(()=>{UIManager.GetInstance().ShowWindow(WindowID.WindowID_Cure_Inject, null);}) ));
+			UIManager.GetInstance().ShowWindow(WindowID.WindowID_Scan, new ShowWindowData(new object[] { new System.Action(()=>{UIManager.GetInstance().ShowWindow(WindowID.WindowID_Cure_Inject, null);}), new System.Action(()=>{ARManager.instance.StopDeviceCamera(); ARManager.instance.StopTrack(); GameManager.Instance.LoadGameScene("MainScene", () =>{UIManager.GetInstance().ShowWindow(WindowID.WindowID_Main, new ShowWindowData(null)); EnergyDecreaseUtility.instance.DoEnergyDecrease(UIMain.FunType.Fun_Cure);});}) }));
             break;
         
             

@@ -38,7 +38,7 @@ public class UICure_Toilet : UIBaseWindow
 			GameManager.Instance.LoadGameScene ("MainScene" ,()=>{
 
 				UIManager.GetInstance().ShowWindow(WindowID.WindowID_Main, new ShowWindowData(null));
-				EnergyDecreaseUtility.instance.DoEnergyDecrease(UIMain.FunType.Fun_Toi);
+				EnergyDecreaseUtility.instance.DoEnergyDecrease(UIMain.FunType.Fun_Toilet);
 			});
     	};
 
@@ -154,7 +154,7 @@ public class UICure_Toilet : UIBaseWindow
                 Debug.Log("拉粗翔了！ 宠物恢复健康！");
                 // Clearing sickID here marks the pet healthy before the effect plays, so leaving
                 // mid-animation still counts as cured.
-                Facade.Instance.GetProxy<GameData.CurPlayerProxy>().mPet.sickID = 0;
+                GameData.curPlayer.mPet.sickID = 0;
                 recover.gameObject.SetActive(true);
 				SendBleCmd (emotion);
                 // The scene change waits for the alpha tween to end. The callback is set before
@@ -170,10 +170,8 @@ public class UICure_Toilet : UIBaseWindow
 					// value that is saved.
 					int energyValue = CalcEnergyValue();
                        		 UIManager.GetInstance().ShowWindow(WindowID.WindowID_Main, new ShowWindowData(new object[] { 3, energyValue }));
-                        	EnergyDecreaseUtility.instance.DoEnergyDecrease(UIMain.FunType.Fun_Toi);
-							//去厕所治疗完毕，生病时间重置到0
-				Facade.Instance.GetProxy<GameData.CurPlayerProxy>().DoTimerevent( GameData.TimerEvent.ResetSick );
-				GameData.SaveEnergy (UIMain.FunType.Fun_Cure , (long)energyValue);
+                        	EnergyDecreaseUtility.instance.DoEnergyDecrease(UIMain.FunType.Fun_Toilet);
+				GameData.SaveEnergy (UIMain.FunType.Fun_Cure , energyValue);
 							System.Collections.Generic.Dictionary<string,string> DicE = new System.Collections.Generic.Dictionary<string, string>();
 							DicE["功能名称"] = "上厕所治疗";
 							Umeng.Analytics.Event("functions_finish_cnt" , DicE);
@@ -203,7 +201,7 @@ public class UICure_Toilet : UIBaseWindow
 			PlatformTools.WellevelEventSend (InternalMsgManager._WellevelEvent.Evt_TreatNormal);
 			break;
 		case ConfigData.Emotion.Unhappy:
-			PlatformTools.WellevelEventSend (InternalMsgManager._WellevelEvent.Evt_TreatHungry);
+			PlatformTools.WellevelEventSend (InternalMsgManager._WellevelEvent.Evt_TreatBad);
 			break;
 		case ConfigData.Emotion.Vunhappy:
 			PlatformTools.WellevelEventSend (InternalMsgManager._WellevelEvent.Evt_TreatWorst);

@@ -43,6 +43,7 @@ public enum WindowID
     WindowID_Train,                 //训练界面
     WindowID_Train_Info,            //训练信息界面
     WindowID_Train_Progress,        //训练进度界面
+    WindowID_Cure_Toilet,           //厕所治疗界面
 }
 
 public enum UIWindowType

@@ -5,7 +5,7 @@ using Xunit;
 public class MainTests
 {
     // Restarts the app and loads the pet of slot 1 with its toy, as a player does.
-    static void LoadPet()
+    internal static void LoadPet()
     {
         Play.Start(keepData: true);
         Play.Do("tap UIStart/btnStart", "wait 2", "tap Grid/1/Name", "wait 1.5");

@@ -1,0 +1,125 @@
+using System.Linq;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using Xunit;
+
+// The cure: the health scan, the sickness, and its cures (creatures caught and injected, food, toilet).
+public class CureTests
+{
+    const string DizuoReady = "nfcstatus5537000000000000000000000000000000000000";
+
+    static bool Shown(string window)
+    {
+        return Play.Screen().Contains("[window " + window + "]");
+    }
+
+    static string Text(string path)
+    {
+        return Play.Find(path).GetComponent<UILabel>().text;
+    }
+
+    static bool Sent(string hex)
+    {
+        return AndroidJavaObject.Calls.Contains("SendBleCommand " + hex.PadRight(40, '0'));
+    }
+
+    // The cure gauge with the eggs' worth it filled.
+    static int CureEnergy()
+    {
+        return GameData.curPlayer.mPet.energyList[2] + GameData.curPlayer.mPet.eggEnergy * GameData.GetChangeTotalValue(UIMain.FunType.Fun_Cure);
+    }
+
+    // A new pet (the cure's guide seen) saved with the given sickness; the cure button, the pet on its base: the scan.
+    static void Scan(int sickID)
+    {
+        SaveTests.NewPet();
+        GameData.curPlayer.isWatchingTutoriaArr[2] = 1;
+        GameData.curPlayer.mPet.sickID = sickID;
+        GameData.Save(false);
+        Play.Do("tap BtnCure");
+        SaveTests.Toy(DizuoReady);
+    }
+
+    [Fact]
+    public void ScanAnimatesUntilTheTargetIsFoundAndAHealthyPetGoesBackToMainAsDoBothBacks()
+    {
+        Scan(0);
+        ConfigData.instance.sicknessConfig.Clear(); // the roll can only find the pet healthy
+        Play.Do("wait 1");
+        Assert.True(Shown("WindowID_Cure_Scan"));
+        Assert.True(ARManager.instance.arcam.enabled);
+        Assert.True(Play.Find("Container/ScanAnimation").GetComponent<UISpriteAnimation>().isPlaying);
+        Assert.Matches(@"^\d+%$", Text("CheckObj/Num/3"));
+        Play.Do("ar found", "wait 1");
+        Assert.True(Play.Find("UICure_Scan/PetHealthy").activeSelf);
+        Play.Do("wait 1.5");
+        Assert.True(Shown("WindowID_Main"));
+        Assert.Equal(0, GameData.curPlayer.mPet.sickID);
+
+        Play.Do("tap BtnCure");
+        SaveTests.Toy(DizuoReady);
+        Play.Do("tap UICure_Scan/BtnBack", "wait 1");
+        Assert.True(Shown("WindowID_Main"));
+        Assert.False(ARManager.instance.arcam.enabled);
+        Play.Do("tap BtnCure");
+        SaveTests.Toy(DizuoReady);
+        Play.Do("tap navigate/btnBack", "wait 1");
+        Assert.True(Shown("WindowID_Main"));
+        Assert.False(Shown("WindowID_Cure_Scan"));
+    }
+
+    [Fact]
+    public void ASickPetSendsTheSickEventAndItsSicknessEntersItsCureOnceOrGoesBack()
+    {
+        Scan(1);
+        Play.Do("wait 5.5");
+        Assert.True(Sent("55010136"));
+        Assert.True(Shown("WindowID_Cure_SicknessInf"));
+        Assert.Equal("感冒", Text("nameBg/name"));
+        Assert.Equal("治疗需要捕捉对应颜色的小精灵", Text("huangdi/desc"));
+        Play.Do("tap UICure_SicknessInf/BtnBack", "wait 1");
+        Assert.True(Shown("WindowID_Main"));
+
+        Play.Do("tap BtnCure");
+        SaveTests.Toy(DizuoReady);
+        string printed = Play.Do("wait 5.5", "tap UICure_SicknessInf/collider", "wait 6");
+        Assert.Single(Regex.Matches(printed, "functions_enter_cnt"));
+        Assert.True(Shown("WindowID_Cure_Collect"));
+        Assert.Equal("0/5", Text("Task/count"));
+    }
+
+    [Fact]
+    public void CaughtCreaturesAreInjectedOneATapAndTheLastCuresThePetForGood()
+    {
+        Scan(1);
+        Play.Do("wait 5.5", "wait 5.5", "wait 4", "press ARCamera/Camera/Gun", "wait 3.5");
+        Assert.Equal("1/5", Text("Task/count"));
+        for (int i = 0; i < 30 && !Shown("WindowID_Cure_Inject"); i++)
+        {
+            Play.Do("wait 1"); // about 3 s a creature
+        }
+        Assert.True(Shown("WindowID_Cure_Inject"));
+        AndroidJavaObject.Calls.Clear();
+        Play.Do("release", "wait 2"); // letting go of the gun is a tap too: one shot
+        Assert.Single(AndroidJavaObject.Calls, c => c == "SendBleCommand 55010148".PadRight(55, '0'));
+        Assert.Equal(0.2f, Play.Find("UICure_Inject/LifeBar").GetComponent<UIProgressBar>().value, 3);
+        for (int i = 0; i < 4; i++)
+        {
+            Play.Do("tap ARCamera/Camera/Gun", "wait 2");
+        }
+        Assert.Equal(0, GameData.curPlayer.mPet.sickID);
+        Assert.Contains(AndroidJavaObject.Calls, c => Regex.IsMatch(c, "^SendBleCommand 5501011[123]0+$"));
+        for (int i = 0; i < 16 && !UIManager.GetInstance().energyStar.activeInHierarchy; i++)
+        {
+            Play.Do("wait 0.5"); // the cure effect, the fade, the main screen: the star brings the gain
+        }
+        Assert.True(Shown("WindowID_Main"));
+        Assert.True(UIManager.GetInstance().energyStar.activeInHierarchy);
+        int gain = CureEnergy();
+        Assert.True(gain > 0);
+
+        MainTests.LoadPet();
+        Assert.Equal(0, GameData.curPlayer.mPet.sickID);
+        Assert.Equal(gain, CureEnergy());
+    }
+}
