@@ -33,7 +33,7 @@ public class UICure_Bath :UIBaseWindow{
 
 				UIManager.GetInstance().ShowWindow(WindowID.WindowID_Main, new ShowWindowData(null));
 
-				EnergyDecreaseUtility.instance.DoEnergyDecrease(UIMain.FunType.Fun_Bath);
+				EnergyDecreaseUtility.instance.DoEnergyDecrease(UIMain.FunType.Fun_Cure);
 			});
 		};
 
@@ -170,7 +170,7 @@ public class UICure_Bath :UIBaseWindow{
 							Umeng.Analytics.Event("functions_finish_cnt" , DicE);
 							UIManager.GetInstance().ShowWindow(WindowID.WindowID_Main, new ShowWindowData(new object[] { 3, energyValue }));
 
-							EnergyDecreaseUtility.instance.DoEnergyDecrease(UIMain.FunType.Fun_Bath);
+							EnergyDecreaseUtility.instance.DoEnergyDecrease(UIMain.FunType.Fun_Cure);
 							// Broadcast last, after energy is saved and the main window is shown,
 							// so listeners see the updated state.
 							Facade.Instance.SendMessageCommand("CureComplete" , null);

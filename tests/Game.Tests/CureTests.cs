@@ -122,4 +122,33 @@ public class CureTests
         Assert.Equal(0, GameData.curPlayer.mPet.sickID);
         Assert.Equal(gain, CureEnergy());
     }
+
+    [Fact]
+    public void ThePoopFlushedInTheToiletCuresThePetForGoodAndTheCureNeedFallsAgain()
+    {
+        Scan(3);
+        Play.Do("wait 5.5", "wait 5.5");
+        Assert.Equal("ToiletScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.True(Shown("WindowID_Cure_Bath"));
+        Play.Do("tap lid", "wait 2");
+        for (int i = 0; i < 5; i++)
+        {
+            SaveTests.Toy("nfcstatus5522000301000000000000000000000000000000"); // the toy's belly pressed
+            SaveTests.Toy("nfcstatus5522000300000000000000000000000000000000");
+        }
+        SaveTests.Toy("nfcstatus5501000000000000000000000000000000000000");
+        Play.Do("wait 2.5");
+        Assert.NotNull(Play.Find("water/flow/33(Clone)"));
+        Play.Do("tap anniu", "wait 7");
+        Assert.Equal(0, GameData.curPlayer.mPet.sickID);
+        Play.Do("wait 3");
+        Assert.True(Shown("WindowID_Main"));
+        int gain = CureEnergy();
+        Assert.True(gain > 0);
+        Play.Do("wait 7205");
+        Assert.True(CureEnergy() < gain);
+
+        MainTests.LoadPet();
+        Assert.Equal(0, GameData.curPlayer.mPet.sickID);
+    }
 }
