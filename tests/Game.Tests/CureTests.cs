@@ -103,6 +103,11 @@ public class CureTests
         Play.Do("release", "wait 2"); // letting go of the gun is a tap too: one shot
         Assert.Single(AndroidJavaObject.Calls, c => c == "SendBleCommand 55010148".PadRight(55, '0'));
         Assert.Equal(0.2f, Play.Find("UICure_Inject/LifeBar").GetComponent<UIProgressBar>().value, 3);
+        Play.Do("ar lost", "wait 0.5");
+        Assert.True(Shown("WindowID_Scan"));
+        Play.Do("ar found", "wait 1");
+        Assert.True(Shown("WindowID_Cure_Inject"));
+        Assert.Equal(0.2f, Play.Find("UICure_Inject/LifeBar").GetComponent<UIProgressBar>().value, 3);
         for (int i = 0; i < 4; i++)
         {
             Play.Do("tap ARCamera/Camera/Gun", "wait 2");
