@@ -148,10 +148,11 @@ public class CureTests
         Assert.Equal(0, GameData.curPlayer.mPet.sickID);
         Play.Do("wait 3");
         Assert.True(Shown("WindowID_Main"));
-        int gain = CureEnergy();
-        Assert.True(gain > 0);
+        Assert.True(CureEnergy() > 0);
+        int total = GameData.GetChangeTotalValue(UIMain.FunType.Fun_Cure);
+        GameData.curPlayer.mPet.energyList[2] = total - 1;
         Play.Do("wait 7205");
-        Assert.True(CureEnergy() < gain);
+        Assert.Equal(total - 1 - (int)(total * 0.1), GameData.curPlayer.mPet.energyList[2]);
 
         MainTests.LoadPet();
         Assert.Equal(0, GameData.curPlayer.mPet.sickID);
