@@ -51,19 +51,16 @@ public class UICure_Collect : UIBaseWindow
     }
 
     /// <summary>
-    /// 数据为需要抓的个数；没有数据（扫描后重开）时任务和场上的小精灵保持不变。
+    /// 数据为需要抓的个数：一种颜色的小精灵抓这么多个。
     /// </summary>
     public override void ResetWindow(ShowWindowData winData = null)
     {
         base.ResetWindow(null);
-        if (winData != null)
-        {
-            TaskItem task = new TaskItem();
-            task.taskElfinType = elfinTypes[Random.Range(0, elfinTypes.Length)];
-            task.taskElfinNeedCnt = (int)winData.data;
-            taskList = new List<TaskItem>() { task };
-            SpawnElfins(task);
-        }
+        TaskItem task = new TaskItem();
+        task.taskElfinType = elfinTypes[Random.Range(0, elfinTypes.Length)];
+        task.taskElfinNeedCnt = (int)winData.data;
+        taskList = new List<TaskItem>() { task };
+        SpawnElfins(task);
         ShowTask();
     }
 
@@ -107,10 +104,6 @@ public class UICure_Collect : UIBaseWindow
 
     void ShowTask()
     {
-        if (taskList.Count == 0)
-        {
-            return;
-        }
         taskIcon.spriteName = "elfin_" + taskList[0].taskElfinType;
         taskCnt.text = taskList[0].taskElfinCollectCnt + "/" + taskList[0].taskElfinNeedCnt;
     }
