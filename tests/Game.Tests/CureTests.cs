@@ -157,4 +157,48 @@ public class CureTests
         MainTests.LoadPet();
         Assert.Equal(0, GameData.curPlayer.mPet.sickID);
     }
+    // The food picked is thrown in AR, lands on the pet, and the toy says it is eaten; then until done (at most 3 s).
+    static void Feed(int id, System.Func<bool> done)
+    {
+        Play.Do("tap Grid/" + id, "wait 1");
+        Assert.True(Shown("WindowID_Drop"));
+        Play.Do("touch " + id + "(Clone)/fuzhu", "move 0 600 0.1", "lift", "wait 7");
+        SaveTests.Toy("nfcstatus5501010000000000000000000000000000000000");
+        for (int i = 0; i < 12 && !done(); i++)
+        {
+            Play.Do("wait 0.25"); // a bite each 2 s
+        }
+    }
+
+    [Fact]
+    public void AWrongFoodFailsAndTheFoodsComeAgainTheRightOneCuresThePetForGood()
+    {
+        Scan(2);
+        Play.Do("wait 5.5", "wait 5.5");
+        Assert.True(Shown("WindowID_Cure_Food"));
+        Assert.Equal("肚子疼", Text("nameBg/name"));
+        string[] foods = ConfigData.instance.cureFoodConfig.Select(c => c.id.ToString()).ToArray();
+        Transform grid = Play.Find("ScrollView/Grid").transform;
+        Assert.Equal(foods.OrderBy(k => k), Enumerable.Range(0, grid.childCount).Select(k => grid.GetChild(k).name).OrderBy(k => k));
+        string need = Text("TitleBg/Title");
+        int right = ConfigData.instance.cureFoodConfig.Select(c => c.id).First(k => need == "治疗需要1个" + ConfigData.instance.itemsConfig[k].name);
+
+        Feed(ConfigData.instance.cureFoodConfig.Select(c => c.id).First(k => k != right), () => Play.Find("UICure_Food/CureFail") != null);
+        Assert.NotNull(Play.Find("UICure_Food/CureFail"));
+        Assert.Equal(2, GameData.curPlayer.mPet.sickID);
+        Play.Do("wait 1.5");
+        Assert.True(Shown("WindowID_Cure_Food"));
+        Assert.Equal(need, Text("TitleBg/Title"));
+        Assert.Equal(foods.Length, Play.Find("ScrollView/Grid").transform.childCount);
+
+        Feed(right, () => GameData.curPlayer.mPet.sickID == 0);
+        Assert.Equal(0, GameData.curPlayer.mPet.sickID);
+        Play.Do("wait 4");
+        Assert.True(Shown("WindowID_Main"));
+        int gain = CureEnergy();
+        Assert.True(gain > 0);
+        MainTests.LoadPet();
+        Assert.Equal(0, GameData.curPlayer.mPet.sickID);
+        Assert.Equal(gain, CureEnergy());
+    }
 }
