@@ -152,7 +152,7 @@ public class UICure_Bath :UIBaseWindow{
 			// Cure applies as soon as the message arrives, independent of the effect finishing.
 			GameData.curPlayer.mPet.sickID = 0;
 			recover.gameObject.SetActive(true);
-			SendBleCmd (emotion);
+			SendBleCmd (GetEmotionType (randomProbArray));
 			recover.GetComponentInChildren<TweenAlpha>().SetOnFinished(new EventDelegate(() =>
 				{
 

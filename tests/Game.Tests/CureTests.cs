@@ -144,8 +144,10 @@ public class CureTests
         SaveTests.Toy("nfcstatus5501000000000000000000000000000000000000");
         Play.Do("wait 2.5");
         Assert.NotNull(Play.Find("water/flow/33(Clone)"));
+        AndroidJavaObject.Calls.Clear();
         Play.Do("tap anniu", "wait 7");
         Assert.Equal(0, GameData.curPlayer.mPet.sickID);
+        Assert.Contains(AndroidJavaObject.Calls, c => Regex.IsMatch(c, "^SendBleCommand 5501011[123]0+$")); // the pet's mood, rolled
         Play.Do("wait 3");
         Assert.True(Shown("WindowID_Main"));
         Assert.True(CureEnergy() > 0);
