@@ -164,7 +164,9 @@ public class CureTests
     {
         Play.Do("tap Grid/" + id, "wait 1");
         Assert.True(Shown("WindowID_Drop"));
-        Play.Do("touch " + id + "(Clone)/fuzhu", "move 0 600 0.1", "lift", "wait 7");
+        BoxCollider dish = Play.Find(id + "(Clone)/fuzhu").GetComponent<BoxCollider>();
+        Vector3 at = ARManager.instance.arcam.WorldToScreenPoint(dish.transform.TransformPoint(dish.center)); // as the AR camera shows it
+        Play.Do("touch " + (int)at.x + " " + (int)at.y, "move 0 600 0.1", "lift", "wait 7");
         SaveTests.Toy("nfcstatus5501010000000000000000000000000000000000");
         for (int i = 0; i < 12 && !done(); i++)
         {
