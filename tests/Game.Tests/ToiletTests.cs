@@ -52,6 +52,20 @@ public class ToiletTests
         return Play.Find("water/flow/" + id + "(Clone)");
     }
 
+    // The main screen shows the toilet gain on its gauge, and the gain is saved; returns the gain.
+    static int GainShownAndSaved()
+    {
+        Assert.True(Shown("WindowID_Main"));
+        int gain = GameData.curPlayer.mPet.energyList[3];
+        Assert.True(gain > 0);
+        Play.Do("wait 10");
+        Assert.Equal(0.085f + 0.765f * gain / GameData.GetChangeTotalValue(UIMain.FunType.Fun_Toilet),
+            Play.Find("BtnToilet/energyPro").GetComponent<UISlider>().value, 1);
+        GameData.Load();
+        Assert.Equal(gain, GameData.curPlayer.mPet.energyList[3]);
+        return gain;
+    }
+
     static int Count(string call)
     {
         return AndroidJavaObject.Calls.Count(c => c == call);
@@ -131,15 +145,8 @@ public class ToiletTests
         Assert.Equal(540f, s.y, 0);
         Play.Do("wait 2");
         Assert.Contains("SendBleCommand 5501013C00000000000000000000000000000000", AndroidJavaObject.Calls);
-        Assert.True(Shown("WindowID_Main"));
-        int gain = GameData.curPlayer.mPet.energyList[3];
-        Assert.True(gain > 0);
-        Play.Do("wait 10");
-        Assert.Equal(0.085f + 0.765f * gain / GameData.GetChangeTotalValue(UIMain.FunType.Fun_Toilet),
-            Play.Find("BtnToilet/energyPro").GetComponent<UISlider>().value, 1);
-        GameData.Load();
+        int gain = GainShownAndSaved();
         Assert.Contains(30, GameData.curPlayer.bagCollections);
-        Assert.Equal(gain, GameData.curPlayer.mPet.energyList[3]);
 
         // The same toy again: its coins, and the message's OK goes on to the main screen.
         OnlyDrops(30);
@@ -181,14 +188,7 @@ public class ToiletTests
         Play.Do("wait 0.5");
         Assert.False(poop.activeSelf);
         Play.Do("wait 3");
-        Assert.True(Shown("WindowID_Main"));
-        int gain = GameData.curPlayer.mPet.energyList[3];
-        Assert.True(gain > 0);
-        Play.Do("wait 10");
-        Assert.Equal(0.085f + 0.765f * gain / GameData.GetChangeTotalValue(UIMain.FunType.Fun_Toilet),
-            Play.Find("BtnToilet/energyPro").GetComponent<UISlider>().value, 1);
-        GameData.Load();
-        Assert.Equal(gain, GameData.curPlayer.mPet.energyList[3]);
+        int gain = GainShownAndSaved();
         Play.Do("wait 7200"); // the toilet need falls again two hours on
         Assert.True(GameData.curPlayer.mPet.energyList[3] < gain);
     }
