@@ -18,12 +18,6 @@ public class BathTests
         Play.Do("wait 1");
     }
 
-    static bool Shown(string path)
-    {
-        GameObject go = Play.Find(path);
-        return go != null && go.activeInHierarchy;
-    }
-
     // Two items into the pot, stirred until the sixth dot lights, the target scanned: the bubble window with its gun.
     static void StirAndScan()
     {
@@ -88,7 +82,7 @@ public class BathTests
         Assert.Equal("icon_50 icon_51 icon_52 icon_54 icon_53:50 icon_55:locked", Cells());
         Assert.Equal(new[] { 54, 50, 51, 52 }, GameData.curPlayer.bathItemList.ToArray());
         Assert.Equal(new[] { 53 }, GameData.curPlayer.unlckBathItemList.ToArray());
-        Assert.False(Shown("GuoPan/Item_1") || Shown("GuoPan/StirTips") || Shown("BG/Zhenfa1") || Shown("UIBath/Tips"));
+        Assert.False(Play.Active("GuoPan/Item_1") || Play.Active("GuoPan/StirTips") || Play.Active("BG/Zhenfa1") || Play.Active("UIBath/Tips"));
     }
 
     [Fact]
@@ -100,20 +94,20 @@ public class BathTests
         Assert.Equal("是否花费50金购买薰衣草", Play.Find("BuyBox/content/Label/name").GetComponent<UILabel>().text);
         Assert.Equal("icon_53", Play.Find("BuyBox/content/shopItem/img").GetComponent<UISprite>().spriteName);
         Play.Do("tap BuyBox/content/btnBuy", "wait 0.5");
-        Assert.False(Shown("UIBath/BuyBox"));
+        Assert.False(Play.Active("UIBath/BuyBox"));
         Assert.Equal(950, GameData.curPlayer.coin);
         Assert.Equal("icon_50 icon_51 icon_52 icon_53 icon_54:100 icon_55:locked", Cells());
 
         GameData.curPlayer.coin = 10;
         Play.Do("tap Grid/BathItem#5", "wait 0.5", "tap BuyBox/content/btnBuy", "wait 0.3");
-        Assert.True(Shown("UIBath/Tips"));
+        Assert.True(Play.Active("UIBath/Tips"));
         Assert.Equal(10, GameData.curPlayer.coin);
         Play.Do("wait 1.5");
-        Assert.False(Shown("UIBath/Tips"));
+        Assert.False(Play.Active("UIBath/Tips"));
         Play.Do("tap Grid/BathItem#5", "wait 0.5", "tap BuyBox/content/btnCancel", "wait 0.5");
-        Assert.False(Shown("UIBath/BuyBox"));
+        Assert.False(Play.Active("UIBath/BuyBox"));
         Play.Do("tap Grid/BathItem#5", "wait 0.5", "tap BuyBox/content/btnClose", "wait 0.5");
-        Assert.False(Shown("UIBath/BuyBox"));
+        Assert.False(Play.Active("UIBath/BuyBox"));
 
         // The purchase is in the save: after a restart the pet still owns it.
         Play.Start(keepData: true);
@@ -125,17 +119,17 @@ public class BathTests
     {
         ToBath(50, 51); // the wanted two are drawn from these
         Play.Do("tap Grid/BathItem#1", "wait 0.1");
-        Assert.True(Shown("50"));
+        Assert.True(Play.Active("50"));
         Play.Do("wait 0.4");
-        Assert.True(Shown("Effect_Spurting"));
+        Assert.True(Play.Active("Effect_Spurting"));
         Play.Do("wait 1");
-        Assert.False(Shown("50"));
+        Assert.False(Play.Active("50"));
         Assert.Equal("icon_50", Play.Find("GuoPan/Item_1/Icon").GetComponent<UISprite>().spriteName);
-        Assert.False(Shown("GuoPan/Item_2") || Shown("GuoPan/StirTips") || Shown("BG/Zhenfa1"));
+        Assert.False(Play.Active("GuoPan/Item_2") || Play.Active("GuoPan/StirTips") || Play.Active("BG/Zhenfa1"));
 
         Play.Do("tap Grid/BathItem#2", "wait 1.5");
         Assert.Equal("icon_51", Play.Find("GuoPan/Item_2/Icon").GetComponent<UISprite>().spriteName);
-        Assert.True(Shown("GuoPan/StirTips") && Shown("BG/Zhenfa1"));
+        Assert.True(Play.Active("GuoPan/StirTips") && Play.Active("BG/Zhenfa1"));
         Assert.True(Selected(1) && Selected(2));
         // Both wanted: the mood is drawn from the all-right weights.
         Assert.True(BathLogic.emotion >= ConfigData.Emotion.Happy);
@@ -144,7 +138,7 @@ public class BathTests
         Assert.False(Selected(3));
         Play.Do("tap Grid/BathItem#1", "wait 0.5");
         Assert.Equal("icon_51", Play.Find("GuoPan/Item_1/Icon").GetComponent<UISprite>().spriteName);
-        Assert.False(Shown("GuoPan/Item_2") || Shown("GuoPan/StirTips") || Shown("BG/Zhenfa1"));
+        Assert.False(Play.Active("GuoPan/Item_2") || Play.Active("GuoPan/StirTips") || Play.Active("BG/Zhenfa1"));
     }
 
     [Fact]
@@ -153,15 +147,15 @@ public class BathTests
         ToBath(50, 51);
         Play.Do("tap Grid/BathItem#1", "wait 1.5", "tap Grid/BathItem#2", "wait 1.5");
         Play.Do("press GuoPan/JiaoshiGun/JoyStick/bar", "move 300 0 1.2");
-        Assert.False(Shown("GuoPan/StirTips") || Shown("GuoPan/Item_1"));
-        Assert.Equal(2, Enumerable.Range(1, 6).Count(i => Shown("Zhenfa1/b" + i + "/b1")));
+        Assert.False(Play.Active("GuoPan/StirTips") || Play.Active("GuoPan/Item_1"));
+        Assert.Equal(2, Enumerable.Range(1, 6).Count(i => Play.Active("Zhenfa1/b" + i + "/b1")));
         Play.Do("move 0 300 1", "move -300 0 1", "release");
-        Assert.Equal(6, Enumerable.Range(1, 6).Count(i => Shown("Zhenfa1/b" + i + "/b1")));
-        Assert.True(Shown("Effect_Boom"));
+        Assert.Equal(6, Enumerable.Range(1, 6).Count(i => Play.Active("Zhenfa1/b" + i + "/b1")));
+        Assert.True(Play.Active("Effect_Boom"));
         Play.Do("wait 6");
         Assert.DoesNotContain("WindowID_Bath]", Play.Screen());
-        Assert.True(Shown("Camera/BubbleGun001"));
-        Assert.False(Shown("BubbleEnergyBall001"));
+        Assert.True(Play.Active("Camera/BubbleGun001"));
+        Assert.False(Play.Active("BubbleEnergyBall001"));
         Assert.Contains("[window WindowID_Scan]", Play.Screen());
         Play.Do("ar found", "wait 3");
         Assert.Contains("[window WindowID_Bath_Bubble]", Play.Screen());
@@ -207,15 +201,15 @@ public class BathTests
         AndroidJavaObject.Calls.Clear();
         int before = Energy();
         Play.Do("touch FlushGun001");
-        Assert.True(Shown("FlushGun001/Water") && Shown("FlushGun001/Smoke"));
+        Assert.True(Play.Active("FlushGun001/Water") && Play.Active("FlushGun001/Smoke"));
         Assert.Equal(1, Sent("5501013900000000000000000000000000000000"));
         Play.Do("wait 0.5");
-        Assert.False(Shown("Bubble001"));
+        Assert.False(Play.Active("Bubble001"));
         // Both wanted items were chosen: the toy shows it liked (or loved) the bath, and the gain follows the mood.
         bool loved = BathLogic.emotion == ConfigData.Emotion.Vhappy;
         Assert.Equal(1, Sent(loved ? "5501011800000000000000000000000000000000" : "5501011700000000000000000000000000000000"));
         Assert.Equal(loved ? 36 : 33, Energy() - before);
-        Assert.True(Shown("WordEffPan"));
+        Assert.True(Play.Active("WordEffPan"));
         Play.Do("lift", "wait 3");
         Assert.Contains("[window WindowID_Main]", Play.Screen());
         Assert.True(EnergyDecreaseUtility.instance.IsInvoking("BathDecrease"));
@@ -238,13 +232,13 @@ public class BathTests
         Assert.Contains("[window WindowID_Bath_Bubble]", Play.Screen());
         Play.Do("tap UIBath_Bubble/btnBack/btn", "wait 2");
         Assert.Contains("[window WindowID_Bath]", Play.Screen());
-        Assert.False(Shown("Camera/BubbleGun001"));
+        Assert.False(Play.Active("Camera/BubbleGun001"));
 
         StirAndScan();
         ShootAll();
         Play.Do("tap UIBath_Flush/btnBack/btn", "wait 2");
         Assert.Contains("[window WindowID_Bath]", Play.Screen());
-        Assert.False(Shown("FlushGun001"));
+        Assert.False(Play.Active("FlushGun001"));
 
         StirAndScan();
         ShootAll();

@@ -8,11 +8,6 @@ public class CureTests
 {
     const string DizuoReady = "nfcstatus5537000000000000000000000000000000000000";
 
-    static bool Shown(string window)
-    {
-        return Play.Screen().Contains("[window " + window + "]");
-    }
-
     static string Text(string path)
     {
         return Play.Find(path).GetComponent<UILabel>().text;
@@ -46,26 +41,26 @@ public class CureTests
         Scan(0);
         ConfigData.instance.sicknessConfig.Clear(); // the roll can only find the pet healthy
         Play.Do("wait 1");
-        Assert.True(Shown("WindowID_Cure_Scan"));
+        Assert.True(Play.Shown("WindowID_Cure_Scan"));
         Assert.True(ARManager.instance.arcam.enabled);
         Assert.True(Play.Find("Container/ScanAnimation").GetComponent<UISpriteAnimation>().isPlaying);
         Assert.Matches(@"^\d+%$", Text("CheckObj/Num/3"));
         Play.Do("ar found", "wait 1");
         Assert.True(Play.Find("UICure_Scan/PetHealthy").activeSelf);
         Play.Do("wait 1.5");
-        Assert.True(Shown("WindowID_Main"));
+        Assert.True(Play.Shown("WindowID_Main"));
         Assert.Equal(0, GameData.curPlayer.mPet.sickID);
 
         Play.Do("tap BtnCure");
         SaveTests.Toy(DizuoReady);
         Play.Do("tap UICure_Scan/BtnBack", "wait 1");
-        Assert.True(Shown("WindowID_Main"));
+        Assert.True(Play.Shown("WindowID_Main"));
         Assert.False(ARManager.instance.arcam.enabled);
         Play.Do("tap BtnCure");
         SaveTests.Toy(DizuoReady);
         Play.Do("tap navigate/btnBack", "wait 1");
-        Assert.True(Shown("WindowID_Main"));
-        Assert.False(Shown("WindowID_Cure_Scan"));
+        Assert.True(Play.Shown("WindowID_Main"));
+        Assert.False(Play.Shown("WindowID_Cure_Scan"));
     }
 
     [Fact]
@@ -74,17 +69,17 @@ public class CureTests
         Scan(1);
         Play.Do("wait 5.5");
         Assert.True(Sent("55010136"));
-        Assert.True(Shown("WindowID_Cure_SicknessInf"));
+        Assert.True(Play.Shown("WindowID_Cure_SicknessInf"));
         Assert.Equal("感冒", Text("nameBg/name"));
         Assert.Equal("治疗需要捕捉对应颜色的小精灵", Text("huangdi/desc"));
         Play.Do("tap UICure_SicknessInf/BtnBack", "wait 1");
-        Assert.True(Shown("WindowID_Main"));
+        Assert.True(Play.Shown("WindowID_Main"));
 
         Play.Do("tap BtnCure");
         SaveTests.Toy(DizuoReady);
         string printed = Play.Do("wait 5.5", "tap UICure_SicknessInf/collider", "wait 6");
         Assert.Single(Regex.Matches(printed, "functions_enter_cnt"));
-        Assert.True(Shown("WindowID_Cure_Collect"));
+        Assert.True(Play.Shown("WindowID_Cure_Collect"));
         Assert.Equal("0/5", Text("Task/count"));
     }
 
@@ -94,19 +89,19 @@ public class CureTests
         Scan(1);
         Play.Do("wait 5.5", "wait 5.5", "wait 4", "press ARCamera/Camera/Gun", "wait 3.5");
         Assert.Equal("1/5", Text("Task/count"));
-        for (int i = 0; i < 30 && !Shown("WindowID_Cure_Inject"); i++)
+        for (int i = 0; i < 30 && !Play.Shown("WindowID_Cure_Inject"); i++)
         {
             Play.Do("wait 1"); // about 3 s a creature
         }
-        Assert.True(Shown("WindowID_Cure_Inject"));
+        Assert.True(Play.Shown("WindowID_Cure_Inject"));
         AndroidJavaObject.Calls.Clear();
         Play.Do("release", "wait 2"); // letting go of the gun is a tap too: one shot
         Assert.Single(AndroidJavaObject.Calls, c => c == "SendBleCommand 55010148".PadRight(55, '0'));
         Assert.Equal(0.2f, Play.Find("UICure_Inject/LifeBar").GetComponent<UIProgressBar>().value, 3);
         Play.Do("ar lost", "wait 0.5");
-        Assert.True(Shown("WindowID_Scan"));
+        Assert.True(Play.Shown("WindowID_Scan"));
         Play.Do("ar found", "wait 1");
-        Assert.True(Shown("WindowID_Cure_Inject"));
+        Assert.True(Play.Shown("WindowID_Cure_Inject"));
         Assert.Equal(0.2f, Play.Find("UICure_Inject/LifeBar").GetComponent<UIProgressBar>().value, 3);
         for (int i = 0; i < 4; i++)
         {
@@ -118,12 +113,12 @@ public class CureTests
         {
             Play.Do("wait 0.5"); // the cure effect, the fade, the main screen: the star brings the gain
         }
-        Assert.True(Shown("WindowID_Main"));
+        Assert.True(Play.Shown("WindowID_Main"));
         Assert.True(UIManager.GetInstance().energyStar.activeInHierarchy);
         int gain = CureEnergy();
         Assert.True(gain > 0);
 
-        MainTests.LoadPet();
+        SaveTests.LoadPet();
         Assert.Equal(0, GameData.curPlayer.mPet.sickID);
         Assert.Equal(gain, CureEnergy());
     }
@@ -134,7 +129,7 @@ public class CureTests
         Scan(3);
         Play.Do("wait 5.5", "wait 5.5");
         Assert.Equal("ToiletScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
-        Assert.True(Shown("WindowID_Cure_Bath"));
+        Assert.True(Play.Shown("WindowID_Cure_Bath"));
         Play.Do("tap lid", "wait 2");
         for (int i = 0; i < 5; i++)
         {
@@ -149,24 +144,23 @@ public class CureTests
         Assert.Equal(0, GameData.curPlayer.mPet.sickID);
         Assert.Contains(AndroidJavaObject.Calls, c => Regex.IsMatch(c, "^SendBleCommand 5501011[123]0+$")); // the pet's mood, rolled
         Play.Do("wait 3");
-        Assert.True(Shown("WindowID_Main"));
+        Assert.True(Play.Shown("WindowID_Main"));
         Assert.True(CureEnergy() > 0);
         int total = GameData.GetChangeTotalValue(UIMain.FunType.Fun_Cure);
         GameData.curPlayer.mPet.energyList[2] = total - 1;
         Play.Do("wait 7205");
         Assert.Equal(total - 1 - (int)(total * 0.1), GameData.curPlayer.mPet.energyList[2]);
 
-        MainTests.LoadPet();
+        SaveTests.LoadPet();
         Assert.Equal(0, GameData.curPlayer.mPet.sickID);
     }
+
     // The food picked is thrown in AR, lands on the pet, and the toy says it is eaten; then until done (at most 3 s).
     static void Feed(int id, System.Func<bool> done)
     {
         Play.Do("tap Grid/" + id, "wait 1");
-        Assert.True(Shown("WindowID_Drop"));
-        BoxCollider dish = Play.Find(id + "(Clone)/fuzhu").GetComponent<BoxCollider>();
-        Vector3 at = ARManager.instance.arcam.WorldToScreenPoint(dish.transform.TransformPoint(dish.center)); // as the AR camera shows it
-        Play.Do("touch " + (int)at.x + " " + (int)at.y, "move 0 600 0.1", "lift", "wait 7");
+        Assert.True(Play.Shown("WindowID_Drop"));
+        Play.Do("touch " + id + "(Clone)/fuzhu", "move 0 600 0.1", "lift", "wait 7");
         SaveTests.Toy("nfcstatus5501010000000000000000000000000000000000");
         for (int i = 0; i < 12 && !done(); i++)
         {
@@ -179,7 +173,7 @@ public class CureTests
     {
         Scan(2);
         Play.Do("wait 5.5", "wait 5.5");
-        Assert.True(Shown("WindowID_Cure_Food"));
+        Assert.True(Play.Shown("WindowID_Cure_Food"));
         Assert.Equal("肚子疼", Text("nameBg/name"));
         string[] foods = ConfigData.instance.cureFoodConfig.Select(c => c.id.ToString()).ToArray();
         Transform grid = Play.Find("ScrollView/Grid").transform;
@@ -191,17 +185,17 @@ public class CureTests
         Assert.NotNull(Play.Find("UICure_Food/CureFail"));
         Assert.Equal(2, GameData.curPlayer.mPet.sickID);
         Play.Do("wait 1.5");
-        Assert.True(Shown("WindowID_Cure_Food"));
+        Assert.True(Play.Shown("WindowID_Cure_Food"));
         Assert.Equal(need, Text("TitleBg/Title"));
         Assert.Equal(foods.Length, Play.Find("ScrollView/Grid").transform.childCount);
 
         Feed(right, () => GameData.curPlayer.mPet.sickID == 0);
         Assert.Equal(0, GameData.curPlayer.mPet.sickID);
         Play.Do("wait 4");
-        Assert.True(Shown("WindowID_Main"));
+        Assert.True(Play.Shown("WindowID_Main"));
         int gain = CureEnergy();
         Assert.True(gain > 0);
-        MainTests.LoadPet();
+        SaveTests.LoadPet();
         Assert.Equal(0, GameData.curPlayer.mPet.sickID);
         Assert.Equal(gain, CureEnergy());
     }

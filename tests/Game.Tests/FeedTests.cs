@@ -24,11 +24,6 @@ public class FeedTests
         Play.Do("wait 3");
     }
 
-    static bool Shown(string window)
-    {
-        return Play.Screen().Contains("[window " + window + "]");
-    }
-
     // The dishes of the ring now in play, as "id:state" (a locked one is the locked model, id -1).
     static string Ring()
     {
@@ -86,7 +81,7 @@ public class FeedTests
             Play.Do("press content/Scroll View/Grid/" + k, "release", "wait 2");
         }
         Play.Do("wait 1");
-        Assert.True(Shown("WindowID_FoodSelect"));
+        Assert.True(Play.Shown("WindowID_FoodSelect"));
         Assert.Equal("FeedScene", SceneManager.GetActiveScene().name);
         Assert.True(Play.Find("UIFoodSelect/food_get").activeSelf);
         Assert.True(Play.Find("bar/1/select").activeSelf);
@@ -106,14 +101,14 @@ public class FeedTests
         // has already marked it seen): here on the way back from the scan. Left early, it points to Help.
         GameData.curPlayer.isWatchingTutoriaArr[1] = 0;
         string printed = Play.Do("tap 1(Clone)/fuzhu", "wait 1", "tap navigate/btnBack", "wait 0.5");
-        Assert.True(Shown("WindowID_FoodSelect"));
+        Assert.True(Play.Shown("WindowID_FoodSelect"));
         Assert.Contains("[movie] Tutorials/2.mp4", printed);
         Assert.Contains("已经跳过引导动画", Play.Screen());
         Play.Do("tap UIMessageBox/btnOk", "wait 0.5");
         Assert.DoesNotContain("UIMessageBox", Play.Screen());
         Assert.Equal(0, GameData.curPlayer.isWatchingTutoriaArr[1]);
         Play.Do("tap navigate/btnBack", "wait 2");
-        Assert.True(Shown("WindowID_Main"));
+        Assert.True(Play.Shown("WindowID_Main"));
     }
 
     [Fact]
@@ -186,13 +181,13 @@ public class FeedTests
         Open();
         int before = GameData.curPlayer.mPet.energyList[1];
         Play.Do("tap 1(Clone)/fuzhu", "wait 1");
-        Assert.True(Shown("WindowID_Scan"));
+        Assert.True(Play.Shown("WindowID_Scan"));
         Assert.Equal("ARScan", SoundManager.instance.sound2.clip.name);
         Assert.True(SoundManager.instance.sound2.isPlaying);
         Assert.True(ARManager.instance.arcam.enabled);
         Play.Do("ar found", "wait 1.5");
-        Assert.True(Shown("WindowID_Drop"));
-        Assert.False(Shown("WindowID_Scan"));
+        Assert.True(Play.Shown("WindowID_Drop"));
+        Assert.False(Play.Shown("WindowID_Scan"));
         // A slow drag only moves the dish; a fast upward swipe throws it.
         Play.Do("touch 1(Clone)/fuzhu", "move 0 300 1", "lift", "wait 4");
         Assert.DoesNotContain(FeedEvent, AndroidJavaObject.Calls);
@@ -206,7 +201,7 @@ public class FeedTests
         Play.Do("wait 5");
         Assert.True(UIManager.GetInstance().energyStar.activeInHierarchy);
         Play.Do("wait 5");
-        Assert.True(Shown("WindowID_Main"));
+        Assert.True(Play.Shown("WindowID_Main"));
         Assert.False(UIManager.GetInstance().waterMarkMask.activeSelf); // the AR camera is off
         int gain = GameData.curPlayer.mPet.energyList[1] - before;
         Assert.True(gain > 0);
@@ -222,12 +217,12 @@ public class FeedTests
         Assert.False(FeedDecays());
         ToDrop();
         Play.Do("ar lost", "wait 1");
-        Assert.True(Shown("WindowID_Scan"));
-        Assert.False(Shown("WindowID_Drop"));
+        Assert.True(Play.Shown("WindowID_Scan"));
+        Assert.False(Play.Shown("WindowID_Drop"));
         Play.Do("ar found", "wait 1.5");
-        Assert.True(Shown("WindowID_Drop"));
+        Assert.True(Play.Shown("WindowID_Drop"));
         Play.Do("ar lost", "wait 1", "tap navigate/btnBack", "wait 2");
-        Assert.True(Shown("WindowID_Main"));
+        Assert.True(Play.Shown("WindowID_Main"));
         Assert.True(FeedDecays());
 
         // Back from the drop window, then from the food window itself.
@@ -242,7 +237,7 @@ public class FeedTests
                 ToDrop();
             }
             Play.Do("tap navigate/btnBack", "wait 2");
-            Assert.True(Shown("WindowID_Main"));
+            Assert.True(Play.Shown("WindowID_Main"));
             Assert.Equal("MainScene", SceneManager.GetActiveScene().name);
             Assert.True(FeedDecays());
         }

@@ -4,15 +4,6 @@ using Xunit;
 
 public class MainTests
 {
-    // Restarts the app and loads the pet of slot 1 with its toy, as a player does.
-    internal static void LoadPet()
-    {
-        Play.Start(keepData: true);
-        Play.Do("tap UIStart/btnStart", "wait 2", "tap Grid/1/Name", "wait 1.5");
-        SaveTests.Connect(SaveTests.Uid);
-        Play.Do("wait 2");
-    }
-
     static float Slider(string path)
     {
         return Play.Find(path).GetComponent<UISlider>().value;
@@ -30,7 +21,7 @@ public class MainTests
         GameData.curPlayer.mPet.energyList[1] = Total(UIMain.FunType.Fun_Feed) / 2;
         GameData.curPlayer.mPet.eggEnergy = 3;
         GameData.Save(false);
-        LoadPet();
+        SaveTests.LoadPet();
         Assert.Contains("[window WindowID_Main]", Play.Screen());
         Assert.Equal("AT", Play.Find("Top/NameBg/Name").GetComponent<UILabel>().text);
         Assert.Equal("LV:3", Play.Find("Top/LevelBg/Level").GetComponent<UILabel>().text);
@@ -78,7 +69,7 @@ public class MainTests
         SaveTests.NewPet();
         GameData.curPlayer.mPet.eggEnergy = GameData.GetTotalEggEnergy();
         GameData.Save(false);
-        LoadPet();
+        SaveTests.LoadPet();
         Vector3 rest = Play.Find("Egg/EggPan").transform.localPosition;
         Play.Do("wait 0.5");
         Assert.NotEqual(rest, Play.Find("Egg/EggPan").transform.localPosition);
@@ -89,7 +80,7 @@ public class MainTests
         Assert.Equal(1, GameData.curPlayer.mPet.eggHatchedCnt);
         Assert.Equal(0, GameData.curPlayer.mPet.eggEnergy);
         Assert.Equal(0f, Slider("EggPan/BtnEgg"));
-        LoadPet();
+        SaveTests.LoadPet();
         Assert.Single(GameData.curPlayer.eggList);
     }
 

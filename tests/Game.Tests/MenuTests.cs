@@ -7,11 +7,6 @@ public class MenuTests
 {
     const string DizuoReady = "nfcstatus5537000000000000000000000000000000000000";
 
-    static bool Shown(string window)
-    {
-        return Play.Screen().Contains("[window " + window + "]");
-    }
-
     static string Bgm()
     {
         return SoundManager.instance.bgmSound.clip.name;
@@ -43,7 +38,7 @@ public class MenuTests
     {
         SaveTests.NewPet();
         Play.Do("tap BtnPan/Menu/BtnHelp", "wait 1");
-        Assert.True(Shown("Window_Tutorial"));
+        Assert.True(Play.Shown("Window_Tutorial"));
         Assert.Equal("bgm_help", Bgm());
         for (int n = 1; n <= 4; n++)
         {
@@ -51,23 +46,23 @@ public class MenuTests
         }
         // Item 2 is feeding: its movie, and the four pictures of Texture/Guide/Feed.
         Assert.Contains("[movie] Tutorials/2.mp4", Play.Do("tap Grid/2/btn", "wait 1"));
-        Assert.True(Shown("WindowID_Guide"));
+        Assert.True(Play.Shown("WindowID_Guide"));
         Assert.Equal("1:1 2:2 3:3 4:4", GuidePages());
         StepGuide(3);
-        Assert.True(Shown("WindowID_Guide"));
+        Assert.True(Play.Shown("WindowID_Guide"));
         StepGuide(4, 3);
-        Assert.False(Shown("WindowID_Guide"));
+        Assert.False(Play.Shown("WindowID_Guide"));
         Assert.Equal(new[] { 0, 0, 0, 0 }, GameData.curPlayer.isWatchingTutoriaArr);
 
         // Another guide, from its first page.
         Play.Do("tap Grid/3/btn", "wait 1");
         Assert.Equal("1:1 2:2", GuidePages());
         StepGuide(2);
-        Assert.False(Shown("WindowID_Guide"));
+        Assert.False(Play.Shown("WindowID_Guide"));
 
         Play.Do("tap UITutorial/BtnBack", "wait 2");
-        Assert.False(Shown("Window_Tutorial"));
-        Assert.True(Shown("WindowID_Main"));
+        Assert.False(Play.Shown("Window_Tutorial"));
+        Assert.True(Play.Shown("WindowID_Main"));
         Assert.Equal("MainScene", SceneManager.GetActiveScene().name);
         Assert.Equal("bgm_main", Bgm());
     }
@@ -77,25 +72,23 @@ public class MenuTests
     {
         SaveTests.NewPet();
         Play.Do("tap BtnPan/BtnToilet", "wait 1");
-        Assert.True(Shown("WindowID_Guide"));
+        Assert.True(Play.Shown("WindowID_Guide"));
         Assert.Equal("1:1 2:2 3:3", GuidePages());
         Play.Do("press content/Scroll View/Grid/1", "release", "wait 2");
-        Assert.True(Shown("WindowID_Guide"));
+        Assert.True(Play.Shown("WindowID_Guide"));
         Play.Do("press content/Scroll View/Grid/2", "release", "wait 2");
         // Closed, seen, and on into the activity: its way back is the navigation bar.
-        Assert.False(Shown("WindowID_Guide"));
+        Assert.False(Play.Shown("WindowID_Guide"));
         Assert.Equal(new[] { 0, 0, 0, 1 }, GameData.curPlayer.isWatchingTutoriaArr);
-        Assert.True(Shown("WindowID_Navigation"));
+        Assert.True(Play.Shown("WindowID_Navigation"));
         Play.Do("tap navigate/btnBack", "wait 2");
-        Assert.True(Shown("WindowID_Main"));
+        Assert.True(Play.Shown("WindowID_Main"));
 
         // The flag is in the save: after a restart the toilet goes straight on.
-        Play.Start(keepData: true);
-        Play.Do("tap UIStart/btnStart", "wait 2", "tap Grid/1/Name", "wait 1.5");
-        SaveTests.Connect(SaveTests.Uid);
-        Play.Do("wait 2", "tap BtnPan/BtnToilet", "wait 1");
-        Assert.False(Shown("WindowID_Guide"));
-        Assert.True(Shown("WindowID_Navigation"));
+        SaveTests.LoadPet();
+        Play.Do("tap BtnPan/BtnToilet", "wait 1");
+        Assert.False(Play.Shown("WindowID_Guide"));
+        Assert.True(Play.Shown("WindowID_Navigation"));
     }
 
     // Bath, feed and cure first ask the toy's base; once it answers, the activity's own guide opens (type n: pictures
@@ -108,12 +101,12 @@ public class MenuTests
     {
         SaveTests.NewPet();
         Play.Do("tap BtnPan/" + button, "wait 1");
-        Assert.False(Shown("WindowID_Guide"));
+        Assert.False(Play.Shown("WindowID_Guide"));
         SaveTests.Toy(DizuoReady);
-        Assert.True(Shown("WindowID_Guide"));
+        Assert.True(Play.Shown("WindowID_Guide"));
         Assert.Equal(pages, GuidePages().Split(' ').Length);
         StepGuide(pages);
-        Assert.False(Shown("WindowID_Guide"));
+        Assert.False(Play.Shown("WindowID_Guide"));
         int[] seen = new int[4];
         seen[flag] = 1;
         Assert.Equal(seen, GameData.curPlayer.isWatchingTutoriaArr);
@@ -125,7 +118,7 @@ public class MenuTests
         SaveTests.NewPet();
         GameData.curPlayer.bagCollections.Add(34);
         Play.Do("tap BtnPan/Menu/BtnToy", "wait 1");
-        Assert.True(Shown("WindowID_ToyBox"));
+        Assert.True(Play.Shown("WindowID_ToyBox"));
         Assert.Equal("bgm_toy", Bgm());
         Transform grid = Play.Find("UIToyBox/Scroll View/Grid").transform;
         string toys = "";
@@ -148,8 +141,8 @@ public class MenuTests
         Assert.False(info.activeSelf);
 
         Play.Do("tap UIToyBox/BtnBack", "wait 2");
-        Assert.False(Shown("WindowID_ToyBox"));
-        Assert.True(Shown("WindowID_Main"));
+        Assert.False(Play.Shown("WindowID_ToyBox"));
+        Assert.True(Play.Shown("WindowID_Main"));
         Assert.Equal("MainScene", SceneManager.GetActiveScene().name);
         Assert.Equal("bgm_main", Bgm());
     }
@@ -194,8 +187,8 @@ public class MenuTests
         SaveTests.NewPet();
         GameData.curPlayer.eggList.AddRange(new[] { 3, 0, 5 });
         Play.Do("tap BtnPan/Menu/BtnBrood", "wait 0.5");
-        Assert.True(Shown("WindowID_Hatching"));
-        Assert.True(Shown("WindowID_Navigation"));
+        Assert.True(Play.Shown("WindowID_Hatching"));
+        Assert.True(Play.Shown("WindowID_Navigation"));
         Assert.Equal("bgm_hatch", Bgm());
         Assert.Equal("1/1", Play.Find("PageBg/PageLabel").GetComponent<UILabel>().text);
         Assert.Null(Play.Find("UIHatching/ScrollBar"));
@@ -217,9 +210,9 @@ public class MenuTests
         Assert.InRange(jumps, 10, 40);
 
         Play.Do("tap navigate/btnBack", "wait 1");
-        Assert.True(Shown("WindowID_Main"));
-        Assert.False(Shown("WindowID_Hatching"));
-        Assert.False(Shown("WindowID_Navigation"));
+        Assert.True(Play.Shown("WindowID_Main"));
+        Assert.False(Play.Shown("WindowID_Hatching"));
+        Assert.False(Play.Shown("WindowID_Navigation"));
     }
 
     [Fact]

@@ -79,6 +79,19 @@ static class Play
         return Player.Find(path);
     }
 
+    // The window is on screen.
+    public static bool Shown(string window)
+    {
+        return Screen().Contains("[window " + window + "]");
+    }
+
+    // The object is there and active.
+    public static bool Active(string path)
+    {
+        GameObject go = Find(path);
+        return go != null && go.activeInHierarchy;
+    }
+
     static string Capture(Action a)
     {
         TextWriter old = Console.Out;

@@ -29,6 +29,15 @@ public class SaveTests
             + Toy("nfcstatus5502000002010203040506000000000000000000");
     }
 
+    // Restarts the app and loads the pet of slot 1 with its toy, as a player does.
+    internal static void LoadPet()
+    {
+        Play.Start(keepData: true);
+        Play.Do("tap UIStart/btnStart", "wait 2", "tap Grid/1/Name", "wait 1.5");
+        Connect(Uid);
+        Play.Do("wait 2");
+    }
+
     // A new pet in slot 1: head 3, name "AT", its voice recorded; ends on the main screen.
     internal static void NewPet()
     {
@@ -100,10 +109,7 @@ public class SaveTests
         Assert.Contains("[window WindowID_Save]", Play.Screen());
         Assert.Null(GameData.curPlayer);
 
-        Play.Start(keepData: true);
-        Play.Do("tap UIStart/btnStart", "wait 2", "tap Grid/1/Name", "wait 1.5");
-        Connect(Uid);
-        Play.Do("wait 2");
+        LoadPet();
         Assert.Contains("[window WindowID_Main]", Play.Screen());
         Assert.Equal("AT", GameData.curPlayer.mPet.name);
     }

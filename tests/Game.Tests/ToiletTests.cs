@@ -12,11 +12,6 @@ public class ToiletTests
     const string GoPiPi = "SendBleCommand 5501011900000000000000000000000000000000";
     const string AssGas = "SendBleCommand 5501013A00000000000000000000000000000000";
 
-    static bool Shown(string window)
-    {
-        return Play.Screen().Contains("[window " + window + "]");
-    }
-
     // From the main screen (the toilet's guide seen) into the toilet.
     static void Enter()
     {
@@ -55,7 +50,7 @@ public class ToiletTests
     // The main screen shows the toilet gain on its gauge, and the gain is saved; returns the gain.
     static int GainShownAndSaved()
     {
-        Assert.True(Shown("WindowID_Main"));
+        Assert.True(Play.Shown("WindowID_Main"));
         int gain = GameData.curPlayer.mPet.energyList[3];
         Assert.True(gain > 0);
         Play.Do("wait 10");
@@ -77,8 +72,8 @@ public class ToiletTests
         SaveTests.NewPet();
         Enter();
         Assert.Equal("ToiletScene", SceneManager.GetActiveScene().name);
-        Assert.True(Shown("WindowID_Navigation"));
-        Assert.False(Shown("WindowID_Main"));
+        Assert.True(Play.Shown("WindowID_Navigation"));
+        Assert.False(Play.Shown("WindowID_Main"));
         Transform cam = Play.Find("ToiletCamera").transform;
         Assert.Equal(3.61f, cam.position.y, 2);
         AndroidJavaObject.Calls.Clear();
@@ -155,9 +150,9 @@ public class ToiletTests
         Play.Do("tap model", "wait 1");
         Assert.Equal(1010, GameData.curPlayer.coin);
         Assert.Contains("已有相同的玩具，自动转化为10金币", Play.Screen());
-        Assert.False(Shown("WindowID_Main"));
+        Assert.False(Play.Shown("WindowID_Main"));
         Play.Do("tap UIMessageBox/btnOk", "wait 2");
-        Assert.True(Shown("WindowID_Main"));
+        Assert.True(Play.Shown("WindowID_Main"));
         Assert.DoesNotContain("UIMessageBox", Play.Screen());
         Assert.True(GameData.curPlayer.mPet.eggEnergy * GameData.GetChangeTotalValue(UIMain.FunType.Fun_Toilet)
             + GameData.curPlayer.mPet.energyList[3] > gain);
@@ -201,7 +196,7 @@ public class ToiletTests
         Enter();
         GameData.curPlayer.mPet.energyList[3] = total - 1;
         Play.Do("tap navigate/btnBack", "wait 2");
-        Assert.True(Shown("WindowID_Main"));
+        Assert.True(Play.Shown("WindowID_Main"));
         Assert.Equal("MainScene", SceneManager.GetActiveScene().name);
         Play.Do("wait 7205");
         Assert.Equal(total - 1 - (int)(total * 0.1), GameData.curPlayer.mPet.energyList[3]);
