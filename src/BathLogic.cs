@@ -471,7 +471,7 @@ public class BathLogic : MonoBehaviour, IView
         bar.gameObject.SetActive(false);
         item_1.gameObject.SetActive(false);
         item_2.gameObject.SetActive(false);
-        guo.gameObject.SetActive(false);
+        guo.gameObject.SetActive(true);
     }
 
     public void HideGuo()
@@ -612,7 +612,7 @@ public class BathLogic : MonoBehaviour, IView
             {
                 ray = UICamera.currentCamera.ScreenPointToRay(Input.GetTouch(i).position);
                 if (Physics.Raycast(ray.origin, ray.direction, out hitInfo,
-                        1 << LayerMask.NameToLayer("Bar")) && hitInfo.collider.CompareTag("Bar"))
+                        Mathf.Infinity, 1 << LayerMask.NameToLayer("Bar")) && hitInfo.collider.CompareTag("Bar"))
                 {
                     // Stores the offset between the bar and the touch at the bar's screen depth,
                     // so dragging keeps the bar under the finger without jumping.
@@ -626,7 +626,7 @@ public class BathLogic : MonoBehaviour, IView
                     circleStartPos = Input.GetTouch(i).position;
                 }
                 if (Physics.Raycast(ray.origin, ray.direction, out hitInfo,
-                        1 << LayerMask.NameToLayer("Gun")) && hitInfo.collider.CompareTag("FlushGun") && !UICamera.isOverUI)
+                        Mathf.Infinity, 1 << LayerMask.NameToLayer("Gun")) && hitInfo.collider.CompareTag("FlushGun") && !UICamera.isOverUI)
                 {
                     lastPos = Input.GetTouch(i).position;
                     // Starts the jet at full SHOOT_RANGE, then shortens it to the hit distance if
@@ -718,13 +718,11 @@ public class BathLogic : MonoBehaviour, IView
             {
                 if (isHitBar)
                 {
-                    // Uses the screen depth from the previous frame, then overwrites
-                    // _vec3TargetScreenSpace with a world position. The depth carried into the
-                    // next frame is therefore that world Z.
+                    // Uses the bar's screen depth stored when the touch began, so the bar stays at
+                    // that depth under the finger.
                     _vec3MouseScreenSpace = new Vector3(Input.GetTouch(i).position.x, Input.GetTouch(i).position.y,
                         _vec3TargetScreenSpace.z);
-                    _vec3TargetScreenSpace = Camera.main.ScreenToWorldPoint(_vec3MouseScreenSpace) + _vec3Offset;
-                    bar.transform.position = _vec3TargetScreenSpace;
+                    bar.transform.position = Camera.main.ScreenToWorldPoint(_vec3MouseScreenSpace) + _vec3Offset;
 
                     fg.swipeDatas.Add(Input.GetTouch(i).position);
 
@@ -758,7 +756,7 @@ public class BathLogic : MonoBehaviour, IView
 
                     ray = ARManager.instance.arcam.ScreenPointToRay(Input.GetTouch(i).position);
                     if (Physics.Raycast(ray.origin, ray.direction, out hitInfo,
-                        1 << LayerMask.NameToLayer("Bar")) && hitInfo.collider.CompareTag("Bar"))
+                        Mathf.Infinity, 1 << LayerMask.NameToLayer("Bar")) && hitInfo.collider.CompareTag("Bar"))
                     {
 
                     }

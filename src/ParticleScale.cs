@@ -41,10 +41,10 @@ public class ParticleScale : MonoBehaviour
                 module.radius *= ScaleSize;
             }
 
-            // localScale.magnitude is ScaleSize·√3, so ScaleSize 1 gives sizes ×1.732 and
-            // startSpeed ×10.
+            // localScale.magnitude is ScaleSize·√3, so ScaleSize 1 gives sizes ×1.732; startSpeed
+            // scales with ScaleSize alone.
             system.startSize = initialSizes[count++] * this.gameObject.transform.localScale.magnitude;
-            system.startSpeed *= ScaleSize * 10;
+            system.startSpeed *= ScaleSize;
 
             ParticleSystemRenderer pRenderer = system.GetComponent<ParticleSystemRenderer>();
             if (pRenderer)

@@ -47,6 +47,7 @@ public class UIBath : UIBaseWindow
     {
         "SelectBathItem",
         "ClickUnlockBath",
+        "PetCharLevelUp",
     };
 
 	public GameObject bubbleGunPrefab;
@@ -792,7 +793,7 @@ public class UIBath : UIBaseWindow
             total += probs[i];
         }
 
-        int randomRangeRes = UnityEngine.Random.Range(0, total + 1);
+        int randomRangeRes = UnityEngine.Random.Range(0, total);
 
         for (int i = 0; i < probs.Length; i++)
         {
@@ -801,8 +802,7 @@ public class UIBath : UIBaseWindow
             else
                 randomRangeRes -= probs[i];
         }
-        // This is reached only when the roll equals total. It returns the last index, so a zero
-        // weight in the last slot does not keep that index from being chosen here.
+        // This is reached only when every weight is zero. It then returns the last index.
         return (ConfigData.Emotion)(probs.Length - 1);
     }
 

@@ -83,6 +83,9 @@ public class BathTests
         Assert.Equal(new[] { 54, 50, 51, 52 }, GameData.curPlayer.bathItemList.ToArray());
         Assert.Equal(new[] { 53 }, GameData.curPlayer.unlckBathItemList.ToArray());
         Assert.False(Play.Active("GuoPan/Item_1") || Play.Active("GuoPan/StirTips") || Play.Active("BG/Zhenfa1") || Play.Active("UIBath/Tips"));
+        // The 3D pot is shown, empty, its stir bar put away.
+        Assert.True(Play.Active("BathPool/Guo001"));
+        Assert.False(Play.Active("Guo001/Bar") || Play.Active("Guo001/Item_1") || Play.Active("Guo001/Item_2"));
     }
 
     [Fact]
@@ -122,6 +125,9 @@ public class BathTests
         Assert.True(Play.Active("50"));
         Play.Do("wait 0.4");
         Assert.True(Play.Active("Effect_Spurting"));
+        // The splash keeps its particles' speed at the default scale of 1.
+        float speed = Resources.Load<GameObject>("Prefabs/Effect_Spurting").transform.Find("spray").GetComponent<ParticleSystem>().startSpeed;
+        Assert.Equal(speed, Play.Find("Effect_Spurting/spray").GetComponent<ParticleSystem>().startSpeed);
         Play.Do("wait 1");
         Assert.False(Play.Active("50"));
         Assert.Equal("icon_50", Play.Find("GuoPan/Item_1/Icon").GetComponent<UISprite>().spriteName);
@@ -233,6 +239,7 @@ public class BathTests
         Play.Do("tap UIBath_Bubble/btnBack/btn", "wait 2");
         Assert.Contains("[window WindowID_Bath]", Play.Screen());
         Assert.False(Play.Active("Camera/BubbleGun001"));
+        Assert.True(Play.Active("BathPool/Guo001")); // the pot the bubble stage hid is back
 
         StirAndScan();
         ShootAll();
