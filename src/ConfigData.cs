@@ -185,6 +185,10 @@ public class ConfigData {
         }
         XmlElementRead.UnLoadXML();
         foodsConfig.Clear();
+        itemsConfig.Clear();
+        allFoodsConfigs.Clear();
+        bathsConfig.Clear();
+        cureFoodConfig.Clear();
         XmlElementRead.LoadXML("ItemConfig");
         XmlElementRead.ReadConfig("ItemConfig");
         for (int i = 0; i < XmlElementRead.GetElementCount(); i++)
@@ -193,7 +197,7 @@ public class ConfigData {
             CItem config_item = new CItem();
             config_item.id = XmlElementRead.ReadInt("id");
             config_item.name = XmlElementRead.ReadString("name");
-            // Add throws on a duplicate id. itemsConfig is not cleared at the start of XMLLoad.
+            // Add throws on a duplicate id within the file.
             itemsConfig.Add(config_item.id, config_item);
         }
 
@@ -297,9 +301,10 @@ public class ConfigData {
         XmlElementRead.UnLoadXML();
 
         #region
+        feedEmojiConfig.Clear();
         XmlElementRead.LoadXML("FeedEmotionConfig");
-        // Reads six sections, Type0Config to Type5Config. The list index equals the type number
-        // only when the list starts empty.
+        // Reads six sections, Type0Config to Type5Config. The list is cleared first, so the list
+        // index equals the type number.
         for (int type = 0; type < 6; type++) {
             XmlElementRead.ReadConfig(string.Format("Type{0}Config", type));
             Dictionary<int,FeedEmotion> dictEmo = new Dictionary<int, FeedEmotion>();

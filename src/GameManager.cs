@@ -94,13 +94,15 @@ public class GameManager : MonoBehaviour
 
     private void OnApplicationPause(bool pause)
     {
+        if (!pause) return;
         if (GameData.isPetConnect) GA.ProfileSignOff();
         Facade.Instance.SendMessageCommand(NotiConst.APP_PAUSE);
-        if (pause && GameData.curPlayer != null)
+        if (GameData.curPlayer != null)
             GameData.curPlayer.OfflineTime = System.DateTime.Now;
     }
-    private void OnApplicationFocus()
+    private void OnApplicationFocus(bool focus)
     {
+        if (!focus) return;
         if (GameData.isPetConnect) GA.ProfileSignIn(GameData.curPlayer.mPet.petUid);
         Facade.Instance.SendMessageCommand(NotiConst.APP_FOCUS);
         EnergyDecreaseUtility.instance.CheckOfflineTime();

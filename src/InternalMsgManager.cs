@@ -391,6 +391,7 @@ public class InternalMsgManager : MonoBehaviour
                         if (!isWaitingForBack)
                         {
                             isWaitingForBack = true;
+                            callbackTime = 0;
                             base.StopCoroutine("ContinueSenBleCmd");
                             base.StartCoroutine("ContinueSenBleCmd");
                         }

@@ -863,7 +863,7 @@ public class UIMain : UIBaseWindow, IView
         else if (energyVal < 0)
         {
             StopCoroutine("Minus");
-            StartCoroutine("Minus", new object[2] { GetFunctionChangePan(functionType), energyVal });
+            StartCoroutine("Minus", new object[2] { GetFunctionChangePan(functionType), -energyVal });
         }
     }
 
@@ -884,7 +884,7 @@ public class UIMain : UIBaseWindow, IView
                 p = GetFunctionChangePan((FunType)i).clipOffset.y / S_TOTALDIS;
             }
             // Each band rescales p to 0..1 inside itself. For example, p = 0.4 gives red to yellow
-            // at 0.5. The tint set below is always yellow.
+            // at 0.5.
             if (p < 0.3f)
             {
                 color_l = Color.red;
@@ -903,14 +903,14 @@ public class UIMain : UIBaseWindow, IView
                 color_r = Color.blue;
                 p = (p - 0.5f) / 0.25f;
             }
-            else if (p >= 0.75f && p < 1f)
+            else if (p >= 0.75f)
             {
                 color_l = Color.blue;
                 color_r = Color.green;
                 p = (p - 0.75f) / 0.25f;
             }
 
-            color = Color.yellow;
+            color = Color.Lerp(color_l, color_r, p);
             color.a = 1f;
 
             energyMaterials[(FunType)i][0].SetColor("_TintColor", color);
@@ -926,8 +926,7 @@ public class UIMain : UIBaseWindow, IView
         int value = (int)param[1];
         if (pan != null)
         {
-            // value must be positive here. DoEnergyChange passes energyVal only when it is below
-            // zero, so in that path the loop body never runs.
+            // value must be positive here. DoEnergyChange passes the size of a negative energyVal.
             while (time < 1f && pro.value >= 0.085f && pro.value <= 0.85f && value > 0)
             {
                 time += Time.deltaTime;

@@ -64,6 +64,37 @@ public class MainTests
     }
 
     [Fact]
+    public void AfterAnActivityThatCostsEnergyTheStarDrawsTheGaugeDown()
+    {
+        SaveTests.NewPet();
+        int total = Total(UIMain.FunType.Fun_Feed);
+        GameData.curPlayer.mPet.energyList[1] = total / 2;
+        GameData.preFunValue = total / 2;
+        GameData.preEggEnergyValue = GameData.curPlayer.mPet.eggEnergy;
+        UIManager.GetInstance().HideWindow(WindowID.WindowID_Main);
+        GameData.SaveEnergy(UIMain.FunType.Fun_Feed, -total / 4);
+        UIManager.GetInstance().ShowWindow(WindowID.WindowID_Main, new ShowWindowData(new object[] { UIMain.FunType.Fun_Feed, -total / 4 }));
+        Assert.Equal(0.085f + 0.765f * (total / 2) / total, Slider("BtnFeed/energyPro"), 2);
+        Facade.Instance.SendMessageCommand("FeedComplete");
+        Play.Do("wait 10");
+        float down = 0.085f + 0.765f * (total / 2 - total / 4) / total;
+        Assert.InRange(Slider("BtnFeed/energyPro"), down - 0.01f, down + 0.01f);
+    }
+
+    [Fact]
+    public void PauseSignsThePetOffAndResumeSignsItBackIn()
+    {
+        SaveTests.NewPet();
+        SaveTests.LoadPet();
+        string paused = Play.Do("pause");
+        Assert.Contains("[umeng] ProfileSignOff", paused);
+        Assert.DoesNotContain("ProfileSignIn", paused);
+        string resumed = Play.Do("resume", "wait 1");
+        Assert.Contains("[umeng] ProfileSignIn " + SaveTests.Uid, resumed);
+        Assert.DoesNotContain("ProfileSignOff", resumed);
+    }
+
+    [Fact]
     public void FullEggShakesBreaksWhenTappedAndIsKept()
     {
         SaveTests.NewPet();

@@ -136,6 +136,18 @@ public class SaveTests
     }
 
     [Fact]
+    public void TheBarHidesTheTitleOfAWindowWithoutOneAndShowsTheNextWindowsTitle()
+    {
+        NewPet();
+        Play.Do("tap BtnPan/Menu/BtnBrood", "wait 1");
+        Assert.False(Play.Active("navigate/title"));
+        Play.Do("native InternalMsgManager GetBleStatus false", "wait 2"); // the toy drops off, back to the saves
+        Assert.True(Play.Shown("WindowID_Save"));
+        Assert.True(Play.Active("navigate/title"));
+        Assert.Equal("存档", Play.Find("navigate/title").GetComponent<UILabel>().text);
+    }
+
+    [Fact]
     public void DeletingAsksTwiceAndRemovesTheRowAndItsFile()
     {
         NewPet();
@@ -151,7 +163,7 @@ public class SaveTests
     }
 
     [Fact]
-    public void ToyRepliesChangeLevelsAndATimedOutActionIsResentFourTimesThenMainReturns()
+    public void ToyRepliesChangeLevelsAndATimedOutOrBusyActionIsResentFourTimesThenMainReturns()
     {
         NewPet();
         Toy("nfcstatus5505000003040000000000000000000000000000");
@@ -168,6 +180,17 @@ public class SaveTests
         Assert.Equal(4, AndroidJavaObject.Calls.FindAll(c => c.StartsWith("SendBleCommand 55010135")).Count);
         Assert.Contains("执行动作超时", printed);
         Assert.Contains("[window WindowID_Main]", Play.Screen());
+
+        // A busy reply after a resend loop that a success ended resends four times again.
+        PlatformTools.WellevelEventSend(InternalMsgManager._WellevelEvent.Evt_Feed);
+        Toy("nfcstatus5501000100000000000000000000000000000000");
+        Play.Do("wait 1");
+        Toy("nfcstatus5501000000000000000000000000000000000000");
+        PlatformTools.WellevelEventSend(InternalMsgManager._WellevelEvent.Evt_Feed);
+        AndroidJavaObject.Calls.Clear();
+        printed = Toy("nfcstatus5501000200000000000000000000000000000000") + Play.Do("wait 6");
+        Assert.Equal(4, AndroidJavaObject.Calls.FindAll(c => c.StartsWith("SendBleCommand 55010135")).Count);
+        Assert.Contains("执行动作超时", printed);
 
         Play.Do("native InternalMsgManager GetBleStatus false", "wait 2");
         Assert.Contains("[window WindowID_Save]", Play.Screen());

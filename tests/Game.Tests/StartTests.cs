@@ -13,6 +13,10 @@ public class StartTests
         Play.Start();
         Play.Do("wait 1");
         Assert.True(ConfigData.instance.isConfReadOK);
+        int foods = ConfigData.instance.allFoodsConfigs.Count;
+        ConfigData.instance.XMLLoad(); // a reload reads the same tables again
+        Assert.Equal(foods, ConfigData.instance.allFoodsConfigs.Count);
+        Assert.Equal(6, ConfigData.instance.feedEmojiConfig.Count);
         Assert.Contains("UIStart [window WindowID_Start]", Play.Screen());
         Assert.Equal(Vector3.one, Play.Find("UIStart/btnStart").transform.localScale);
         Assert.Equal(1f, Play.Find("UIStart/fun").GetComponent<UISprite>().alpha);
