@@ -36,6 +36,8 @@ public class HTTPDownLoad
 
 	private void StartDownLoad()
 	{
+		FileStream fileStream = null;
+		Stream responseStream = null;
 		try
 		{
 			string path = savePath + "/OTA.bytes";
@@ -43,7 +45,7 @@ public class HTTPDownLoad
 			{
 				File.Create(path).Dispose();
 			}
-			FileStream fileStream = new FileStream(path, FileMode.OpenOrCreate, FileAccess.Write);
+			fileStream = new FileStream(path, FileMode.OpenOrCreate, FileAccess.Write);
 			long num = fileStream.Length;
 			TotalLength = GetDownLoadFileSize();
 			Debug.LogFormat("fileLen:{0}",TotalLength);
@@ -52,10 +54,17 @@ public class HTTPDownLoad
 				fileStream.Seek(num, SeekOrigin.Begin);
 
 				HttpWebRequest httpWebRequest = WebRequest.Create(url) as HttpWebRequest;
-				httpWebRequest.AddRange((int)num);
+				httpWebRequest.AddRange(num);
 				httpWebRequest.Timeout = timeout;
 
-				Stream responseStream = httpWebRequest.GetResponse().GetResponseStream();
+				HttpWebResponse httpWebResponse = httpWebRequest.GetResponse() as HttpWebResponse;
+				if (httpWebResponse.StatusCode != HttpStatusCode.PartialContent)
+				{
+					// The range was ignored: the whole file comes again.
+					num = 0;
+					fileStream.SetLength(0);
+				}
+				responseStream = httpWebResponse.GetResponseStream();
 				if (responseStream.CanTimeout)
 				{
 					responseStream.ReadTimeout = timeout;
@@ -96,6 +105,17 @@ public class HTTPDownLoad
 			Error = obj.Message;
 			Status = -1;
 		}
+		finally
+		{
+			if (responseStream != null)
+			{
+				responseStream.Close();
+			}
+			if (fileStream != null)
+			{
+				fileStream.Close();
+			}
+		}
 	}
 
 	public long GetDownLoadFileSize()
@@ -103,8 +123,10 @@ public class HTTPDownLoad
 		HttpWebRequest httpWebRequest = WebRequest.Create(url) as HttpWebRequest;
 		httpWebRequest.Method = "HEAD";
 		httpWebRequest.Timeout = timeout;
-		HttpWebResponse httpWebResponse = httpWebRequest.GetResponse() as HttpWebResponse;
-		return httpWebResponse.ContentLength;
+		using (HttpWebResponse httpWebResponse = httpWebRequest.GetResponse() as HttpWebResponse)
+		{
+			return httpWebResponse.ContentLength;
+		}
 	}
 
 	public void Close()

@@ -117,7 +117,7 @@ public class UISetting : UIBaseWindow
 						DownLoadFile(url,Application.persistentDataPath,null);
 					}
 					
-					Debug.Log(obj.ToString());
+					Debug.Log(obj);
 				},
 				ResponseTypeInfo.TEXT
 		);
@@ -179,6 +179,8 @@ public class UISetting : UIBaseWindow
 				content.SetActive(true);
 				proObj.SetActive(false);
 			},1.0f));
+			// Flashed: the next update must not take this file for its own finished download.
+			System.IO.File.Delete(Application.persistentDataPath + "/OTA.bytes");
 			break;
 		default:
 			break;

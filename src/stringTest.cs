@@ -71,12 +71,13 @@ public class stringTest : MonoBehaviour {
     {
         bool useNetTime = false;
         string dateTime = string.Empty;
+        HttpWebResponse response = null;
         try
             {
                 var request = //Cast to HttpWebRequest ot get additional http headers
                     (HttpWebRequest)WebRequest.Create("http://open.baidu.com/special/time/");
                 request.Headers.Add("content", "text/html; charset=gbk");
-                var response = (HttpWebResponse)request.GetResponse();
+                response = (HttpWebResponse)request.GetResponse();
                 Debug.Log(response.CharacterSet);
                 var respStream = response.GetResponseStream();
                 var respReader = new StreamReader(respStream, Encoding.GetEncoding("gbk"));
@@ -110,6 +111,10 @@ public class stringTest : MonoBehaviour {
             }
             finally
             {
+                if (response != null)
+                {
+                    response.Close();
+                }
                 if (!useNetTime)
                 {
                     dateTime = "19700101";

@@ -138,16 +138,22 @@ public class wishDownload : MonoBehaviour
                 localfile = new FileStream(name, FileMode.Create);
                 startposition = 0;
             }
+            Stream stram = null;
             try
             {
                 //设置下载文件的路径
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
                 if (startposition > 0)
                 {
-                    request.AddRange((int)startposition);   //设置Range值,与上面的创建文件流配合，达到断点续传
+                    request.AddRange(startposition);   //设置Range值,与上面的创建文件流配合，达到断点续传
                 }
 
-                Stream stram = request.GetResponse().GetResponseStream();
+                HttpWebResponse response = (HttpWebResponse)request.GetResponse();
+                if (response.StatusCode != HttpStatusCode.PartialContent)
+                {
+                    localfile.SetLength(0);   //服务器不支持断点续传时返回整个文件，从头写
+                }
+                stram = response.GetResponseStream();
                 byte[] by = new byte[1024 * 8];
                 int ienghth = 0;
                 ienghth = stram.Read(by, 0, 1024 * 8);
@@ -181,11 +187,16 @@ public class wishDownload : MonoBehaviour
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
 
                 //异常处理
+                Debug.Log(ex.ToString());
                 localfile.Close();
+                if (stram != null)
+                {
+                    stram.Close();
+                }
             }
         }
     }

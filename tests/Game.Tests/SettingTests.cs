@@ -1,6 +1,10 @@
 using System;
 using System.IO;
+using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -97,13 +101,19 @@ public class SettingTests
         Play.Do("wait 1");
         Assert.True(Play.Find("Pan/content").activeInHierarchy);
         Assert.Null(Play.Find("Pan/updateProgress"));
-        // A second update in the same run goes the same way.
+        // A second update in the same run, to a newer firmware of the same size, sends the newer file.
+        server.Stop();
+        byte[] newer = Firmware.Reverse().ToArray();
+        server = new FirmwareServer("1.6", newer);
         AndroidJavaObject.Calls.Clear();
         Play.Do("tap btnFirmwareUpdate");
-        SaveTests.Toy(string.Format(VersionReply, 3));
+        SaveTests.Toy(string.Format(VersionReply, 5));
         SendToToy();
+        Assert.Equal(newer, File.ReadAllBytes(OtaFile()));
         Play.WaitFor(() => Sent("553208") > 0, 15);
         Assert.Equal(51, Sent("553111"));
+        Assert.Equal("SendBleCommand 55311100" + BitConverter.ToString(newer, 0, 16).Replace("-", ""),
+            AndroidJavaObject.Calls.First(c => c.StartsWith("SendBleCommand 553111")));
         SaveTests.Toy("nfcstatus5532000000000000000000000000000000000000");
         Assert.Equal("固件更新成功", Desc());
         server.Stop();
@@ -126,6 +136,104 @@ public class SettingTests
         AskVersion(3);
         Play.WaitFor(() => Play.Screen().Contains("获取最新固件版本失败"));
         Assert.Contains("\"获取最新固件版本失败\"", Play.Screen());
+    }
+
+    // A firmware server whose first download breaks off after 300 bytes, as a dropped connection does.
+    class DroppingServer
+    {
+        public readonly List<string> Ranges = new List<string>();
+        readonly HttpListener listener = new HttpListener();
+        readonly string root;
+        bool dropped;
+
+        public DroppingServer()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            root = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/firmware/";
+            probe.Stop();
+            listener.Prefixes.Add(root);
+            listener.Start();
+            Environment.SetEnvironmentVariable("FIRMWARE_SERVER_URL", root + "adminfunc.php");
+            new Thread(Serve) { IsBackground = true }.Start();
+        }
+
+        public void Stop()
+        {
+            listener.Close();
+        }
+
+        void Serve()
+        {
+            while (listener.IsListening)
+            {
+                HttpListenerContext ctx;
+                try { ctx = listener.GetContext(); }
+                catch (Exception) { return; }
+                HttpListenerResponse res = ctx.Response;
+                if (ctx.Request.HttpMethod == "POST")
+                {
+                    byte[] text = System.Text.Encoding.UTF8.GetBytes(root + "OTA.bin");
+                    res.OutputStream.Write(text, 0, text.Length);
+                    res.Close();
+                    continue;
+                }
+                int from = 0;
+                string range = ctx.Request.Headers["Range"];
+                if (range != null)
+                {
+                    from = int.Parse(range.Substring(6).Split('-')[0]);
+                    res.StatusCode = 206;
+                }
+                res.ContentLength64 = Firmware.Length - from;
+                if (ctx.Request.HttpMethod == "GET")
+                {
+                    Ranges.Add(range);
+                    if (!dropped)
+                    {
+                        dropped = true;
+                        res.OutputStream.Write(Firmware, from, 300);
+                        res.OutputStream.Flush();
+                        res.Abort();
+                        continue;
+                    }
+                    res.OutputStream.Write(Firmware, from, Firmware.Length - from);
+                }
+                res.Close();
+            }
+        }
+    }
+
+    // The file is closed: no stream of the game holds it.
+    static bool Free(string path)
+    {
+        try
+        {
+            using (new FileStream(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None)) return true;
+        }
+        catch (IOException)
+        {
+            return false;
+        }
+    }
+
+    [Fact]
+    public void ADownloadThatBreaksOffKeepsWhatCameAndTheNextTryResumesIt()
+    {
+        DroppingServer server = new DroppingServer();
+        SaveTests.NewPet();
+        AskVersion(3);
+        Play.WaitFor(() => server.Ranges.Count == 1 && new FileInfo(OtaFile()).Length == 300 && Free(OtaFile()));
+        Assert.Equal(Firmware.Take(300), File.ReadAllBytes(OtaFile()));
+        Assert.True(Free(OtaFile()));
+        Assert.Equal("正在获取最新固件", Desc());
+        Play.Do("tap btnCancel", "tap btnBack", "wait 1");
+        AndroidJavaObject.Calls.Clear();
+        AskVersion(3);
+        SendToToy();
+        Assert.Equal(new[] { "bytes=0-", "bytes=300-" }, server.Ranges);
+        Assert.Equal(Firmware, File.ReadAllBytes(OtaFile()));
+        server.Stop();
     }
 
     [Fact]
