@@ -105,6 +105,12 @@ public class ElfinAI : MonoBehaviour
                     // hitTime only grows while aim is held continuously; releasing resets it, so a
                     // catch needs more than COLLECT_NEED_TIME (2 s) of unbroken hold.
                     hitTime += Time.deltaTime;
+                    // The shake centres on where the creature was when it was first hit.
+                    if (elfinState != ElfinState.Shake)
+                    {
+                        originPosition = transform.position;
+                        originRotation = transform.rotation;
+                    }
                     elfinState = ElfinState.Shake;
 
                     if (cureState == ElfinModelState.Elfin_Type)
@@ -177,11 +183,8 @@ public class ElfinAI : MonoBehaviour
                 }
             case ElfinState.Shake:
                 {
-                    // The origin is re-read every frame, so the jitter builds up from the previous
-                    // frame's offset instead of staying around a fixed point.
-                    originPosition = transform.position;
-                    originRotation = transform.rotation;
-
+                    // The origin is kept from the first frame of the shake, so the jitter stays
+                    // around that point.
                     shake_intensity = 0.1f;
                     shake_decay = 0.002f;
 

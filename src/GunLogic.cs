@@ -119,7 +119,7 @@ public class GunLogic : MonoBehaviour
 		if(shootState) {
 			Ray ray = GetComponent<Camera>().ScreenPointToRay(new Vector3(Screen.width * 0.5f, Screen.height * 0.5f));        
 			RaycastHit hit;
-			if (Physics.Raycast(ray, out hit, (1 << LayerMask.NameToLayer("Elfin"))))	
+			if (Physics.Raycast(ray, out hit, Mathf.Infinity, 1 << LayerMask.NameToLayer("Elfin")))	
 			{
 				if(hit.collider.CompareTag( "Elfin" )) 		
 				{

@@ -66,9 +66,8 @@ public class UICure_Food : UIBaseWindow
             GameData.SaveEnergy(UIMain.FunType.Fun_Cure, energyValue);
             GameManager.Instance.LoadGameScene("MainScene", () =>
             {
-                // The back route shows the saved energy plus a fresh roll from CalcEnergyValue.
-                // That roll is not part of what SaveEnergy just stored.
-                UIManager.GetInstance().ShowWindow(WindowID.WindowID_Main, new ShowWindowData(new object[] { UIMain.FunType.Fun_Cure, energyValue + CalcEnergyValue()}));
+                // The back route shows the energy SaveEnergy just stored.
+                UIManager.GetInstance().ShowWindow(WindowID.WindowID_Main, new ShowWindowData(new object[] { UIMain.FunType.Fun_Cure, energyValue }));
                 EnergyDecreaseUtility.instance.DoEnergyDecrease(UIMain.FunType.Fun_Cure);
             });
         };
@@ -117,9 +116,9 @@ public class UICure_Food : UIBaseWindow
         {
             sum += probs[i];
         }
-        // Range(int, int) excludes its upper bound, so curVal runs 0..sum inclusive. With weights
-        // summing to 110, a roll of 110 passes every bucket and falls through to the final return.
-        int curVal = UnityEngine.Random.Range(0, sum + 1);
+        // Range(int, int) excludes its upper bound, so curVal runs 0..sum-1 and lands inside one
+        // weight.
+        int curVal = UnityEngine.Random.Range(0, sum);
 
         for (int i = 0; i < probs.Length; i++)
         {
@@ -132,8 +131,7 @@ public class UICure_Food : UIBaseWindow
                 curVal -= probs[i];
             }
         }
-        // Reached only when the roll equals sum exactly. It then returns the last index even if
-        // that weight is 0, so for wrongProbArray it can return emotion 4.
+        // Reached only when every weight is 0. It then returns the last index.
         return (ConfigData.Emotion)(probs.Length - 1);
     }
 
@@ -195,9 +193,8 @@ public class UICure_Food : UIBaseWindow
                 // Setting sickID to 0 marks the pet as healthy before the effect plays.
                 GameData.curPlayer.mPet.sickID = 0;
                 energyValue += CalcEnergyValue();
-                // The toy signal rolls its own emotion, separate from the one CalcEnergyValue
-                // used, so the two can disagree.
-                SendBleCmd(GetEmotionType(rightProbArray));
+                // The toy is sent the emotion CalcEnergyValue rolled for the energy.
+                SendBleCmd(emotion);
                 recover.gameObject.SetActive(true);
                 // The scene change waits for the fade tween to finish. The callback is set before
                 // ResetToBeginning/PlayForward so a replay cannot miss it.
@@ -229,7 +226,7 @@ public class UICure_Food : UIBaseWindow
                 UnityEngine.Debug.Log("喂食错误！呕吐！");
                 cureFail.gameObject.SetActive(true);
                 energyValue += CalcEnergyValue();
-                SendBleCmd(GetEmotionType(wrongProbArray));
+                SendBleCmd(emotion);
                 // A wrong food accumulates energy and reopens this same window, which rebuilds the
                 // food grid with the same needFoodID and foodList.
                 cureFail.GetComponent<TweenScale>().SetOnFinished(new EventDelegate(() =>
@@ -379,7 +376,7 @@ public class UICure_Food : UIBaseWindow
                                  });
                              })}));
             UIManager.GetInstance().ShowWindow(WindowID.WindowID_Cure_Food, null);
-        }), new System.Action(()=>{ARManager.instance.StopDeviceCamera();ARManager.instance.StopTrack(); GameData.SaveEnergy(UIMain.FunType.Fun_Cure, energyValue) ; GameManager.Instance.LoadGameScene("MainScene", () =>{UIManager.GetInstance().ShowWindow(WindowID.WindowID_Main, new ShowWindowData(new object[] { UIMain.FunType.Fun_Cure, energyValue + CalcEnergyValue() }));EnergyDecreaseUtility.instance.DoEnergyDecrease(UIMain.FunType.Fun_Cure);});} ) }));
+        }), new System.Action(()=>{ARManager.instance.StopDeviceCamera();ARManager.instance.StopTrack(); GameData.SaveEnergy(UIMain.FunType.Fun_Cure, energyValue) ; GameManager.Instance.LoadGameScene("MainScene", () =>{UIManager.GetInstance().ShowWindow(WindowID.WindowID_Main, new ShowWindowData(new object[] { UIMain.FunType.Fun_Cure, energyValue }));EnergyDecreaseUtility.instance.DoEnergyDecrease(UIMain.FunType.Fun_Cure);});} ) }));
     }
 
     void OnEatFinish()

@@ -119,8 +119,8 @@ public class UICure_Inject : UIBaseWindow
         {
             sum += probs[i];
         }
-        // Upper bound excluded, so a roll equal to sum falls through to the last index.
-        int curVal = UnityEngine.Random.Range(0, sum + 1);
+        // Upper bound excluded, so the roll runs 0..sum-1 and lands inside one weight.
+        int curVal = UnityEngine.Random.Range(0, sum);
 
         for (int i = 0; i < probs.Length; i++)
         {
@@ -213,18 +213,19 @@ public class UICure_Inject : UIBaseWindow
                 UnityEngine.Debug.Log("注射成功！ 宠物恢复健康！");
                 GameData.curPlayer.mPet.sickID = 0;
                 recover.gameObject.SetActive(true);
-                SendBleCmd(GetEmotionType(randomProbArray));
+                int energyValue = CalcEnergyValue();
+                SendBleCmd(emotion);
                 recover.GetComponentInChildren<TweenAlpha>().SetOnFinished(new EventDelegate(() => 
                     {
                         recover.gameObject.SetActive(false);
                         UIManager.GetInstance().ShowFadeInOutEff(() =>
                         {
-                            // The saved energy and the energy passed to the main window come from
-                            // separate CalcEnergyValue rolls, so they can differ.
-                            GameData.SaveEnergy(UIMain.FunType.Fun_Cure, CalcEnergyValue());
+                            // The energy saved and passed to the main window is the one rolled with
+                            // the mood sent to the toy.
+                            GameData.SaveEnergy(UIMain.FunType.Fun_Cure, energyValue);
                             GameManager.Instance.LoadGameScene("MainScene", () =>
                             {
-                                UIManager.GetInstance().ShowWindow(WindowID.WindowID_Main, new ShowWindowData(new object[] { 3, CalcEnergyValue() }));
+                                UIManager.GetInstance().ShowWindow(WindowID.WindowID_Main, new ShowWindowData(new object[] { 3, energyValue }));
                                 EnergyDecreaseUtility.instance.DoEnergyDecrease(UIMain.FunType.Fun_Cure);
                                 Facade.Instance.SendMessageCommand("CureComplete",null);
                             });

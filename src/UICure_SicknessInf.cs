@@ -13,7 +13,7 @@ public class UICure_SicknessInf : UIBaseWindow
     Dictionary<string, string> dict = new Dictionary<string, string>();
     private UILabel lblName;
     private UILabel lblDesc;
-    List<string> messageList = new List<string>();
+    List<string> messageList = new List<string>() { "LostARTarget" };
 
     private ConfigData.SicknessItem sickItem;
 

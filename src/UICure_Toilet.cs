@@ -99,16 +99,16 @@ public class UICure_Toilet : UIBaseWindow
 	}
 
 	/// <summary>
-	/// Weighted pick. r is drawn from 0 to total inclusive. For {0,0,20,65,15}, r 0-19 gives index
-	/// 2, 20-84 gives index 3 and 85-99 gives index 4. r = 100 falls through to the last index.
-	/// Zero weights are never chosen before the fall-through.
+	/// Weighted pick. r is drawn from 0 to total - 1. For {0,0,20,65,15}, r 0-19 gives index 2,
+	/// 20-84 gives index 3 and 85-99 gives index 4. Zero weights are never chosen; only all-zero
+	/// weights fall through to the last index.
 	/// </summary>
 	ConfigData.Emotion GetEmotionType (int[] probs) {
 		int total = 0;
 		for (int i = 0; i < probs.Length; i++) {
 			total += probs [i];
 		}
-		int r = Random.Range (0, total + 1);
+		int r = Random.Range (0, total);
 		for (int i = 0; i < probs.Length; i++) {
 			if (r < probs [i]) {
 				return (ConfigData.Emotion)i;
@@ -156,6 +156,7 @@ public class UICure_Toilet : UIBaseWindow
                 // mid-animation still counts as cured.
                 GameData.curPlayer.mPet.sickID = 0;
                 recover.gameObject.SetActive(true);
+				int energyValue = CalcEnergyValue ();
 				SendBleCmd (emotion);
                 // The scene change waits for the alpha tween to end. The callback is set before
                 // the tweens are reset and replayed so the finish is not missed.
@@ -166,9 +167,8 @@ public class UICure_Toilet : UIBaseWindow
     			UIManager.GetInstance().ShowFadeInOutEff(()=>{
 				GameManager.Instance.LoadGameScene("MainScene" , ()=>{
 			       	UIManager.GetInstance().CleanUp();
-					// Computed only after MainScene loads, so the main window receives the same
+					// Rolled with the mood sent above, so the main window receives the same
 					// value that is saved.
-					int energyValue = CalcEnergyValue();
                        		 UIManager.GetInstance().ShowWindow(WindowID.WindowID_Main, new ShowWindowData(new object[] { 3, energyValue }));
                         	EnergyDecreaseUtility.instance.DoEnergyDecrease(UIMain.FunType.Fun_Toilet);
 				GameData.SaveEnergy (UIMain.FunType.Fun_Cure , energyValue);

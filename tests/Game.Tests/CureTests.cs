@@ -24,6 +24,14 @@ public class CureTests
         return GameData.curPlayer.mPet.energyList[2] + GameData.curPlayer.mPet.eggEnergy * GameData.GetChangeTotalValue(UIMain.FunType.Fun_Cure);
     }
 
+    // The gain of the cure mood last sent to the toy: Normal, Vhappy or Happy (the cure's ratio × level, a level less or more).
+    static int MoodGain()
+    {
+        string mood = AndroidJavaObject.Calls.Last(c => Regex.IsMatch(c, "^SendBleCommand 5501011[123]0+$")).Substring(21, 2);
+        ConfigData.EnergyItem e = ConfigData.instance.GetEnergyItemByLevel(GameData.curPlayer.mPet.GetLvByType(GameData.curPlayer.mPet.charType));
+        return e.cureBaseRatio * e.level + (mood == "11" ? -e.level : mood == "12" ? e.level : 0);
+    }
+
     // A new pet (the cure's guide seen) saved with the given sickness; the cure button, the pet on its base: the scan.
     static void Scan(int sickID)
     {
@@ -64,7 +72,7 @@ public class CureTests
     }
 
     [Fact]
-    public void ASickPetSendsTheSickEventAndItsSicknessEntersItsCureOnceOrGoesBack()
+    public void ASickPetSendsTheSickEventAndItsSicknessEntersItsCureOnceOrGoesBackOrScansAgainWhenTheTargetIsLost()
     {
         Scan(1);
         Play.Do("wait 5.5");
@@ -72,6 +80,11 @@ public class CureTests
         Assert.True(Play.Shown("WindowID_Cure_SicknessInf"));
         Assert.Equal("感冒", Text("nameBg/name"));
         Assert.Equal("治疗需要捕捉对应颜色的小精灵", Text("huangdi/desc"));
+        Play.Do("ar lost", "wait 0.5");
+        Assert.True(Play.Shown("WindowID_Scan"));
+        Play.Do("ar found", "wait 1");
+        Assert.True(Play.Shown("WindowID_Cure_SicknessInf"));
+        Assert.Equal("感冒", Text("nameBg/name"));
         Play.Do("tap UICure_SicknessInf/BtnBack", "wait 1");
         Assert.True(Play.Shown("WindowID_Main"));
 
@@ -84,43 +97,55 @@ public class CureTests
     }
 
     [Fact]
-    public void CaughtCreaturesAreInjectedOneATapAndTheLastCuresThePetForGood()
+    public void CaughtCreaturesAreInjectedOneATapAndTheLastCuresThePetForGoodWithTheGainOfTheMoodSent()
     {
-        Scan(1);
-        Play.Do("wait 5.5", "wait 5.5", "wait 4", "press ARCamera/Camera/Gun", "wait 3.5");
-        Assert.Equal("1/5", Text("Task/count"));
-        for (int i = 0; i < 30 && !Play.Shown("WindowID_Cure_Inject"); i++)
+        for (int round = 0; round < 3; round++) // the mood is rolled: a few cures
         {
-            Play.Do("wait 1"); // about 3 s a creature
-        }
-        Assert.True(Play.Shown("WindowID_Cure_Inject"));
-        AndroidJavaObject.Calls.Clear();
-        Play.Do("release", "wait 2"); // letting go of the gun is a tap too: one shot
-        Assert.Single(AndroidJavaObject.Calls, c => c == "SendBleCommand 55010148".PadRight(55, '0'));
-        Assert.Equal(0.2f, Play.Find("UICure_Inject/LifeBar").GetComponent<UIProgressBar>().value, 3);
-        Play.Do("ar lost", "wait 0.5");
-        Assert.True(Play.Shown("WindowID_Scan"));
-        Play.Do("ar found", "wait 1");
-        Assert.True(Play.Shown("WindowID_Cure_Inject"));
-        Assert.Equal(0.2f, Play.Find("UICure_Inject/LifeBar").GetComponent<UIProgressBar>().value, 3);
-        for (int i = 0; i < 4; i++)
-        {
-            Play.Do("tap ARCamera/Camera/Gun", "wait 2");
-        }
-        Assert.Equal(0, GameData.curPlayer.mPet.sickID);
-        Assert.Contains(AndroidJavaObject.Calls, c => Regex.IsMatch(c, "^SendBleCommand 5501011[123]0+$"));
-        for (int i = 0; i < 16 && !UIManager.GetInstance().energyStar.activeInHierarchy; i++)
-        {
-            Play.Do("wait 0.5"); // the cure effect, the fade, the main screen: the star brings the gain
-        }
-        Assert.True(Play.Shown("WindowID_Main"));
-        Assert.True(UIManager.GetInstance().energyStar.activeInHierarchy);
-        int gain = CureEnergy();
-        Assert.True(gain > 0);
+            Scan(1);
+            Play.Do("wait 5.5", "wait 5.5", "wait 4");
+            // The phone turned so that the pet stands in the middle of the view, before the creatures: the aim passes it.
+            Transform pet = ARManager.instance.target.transform;
+            Vector3 petAt = pet.localPosition;
+            pet.position = new Vector3(0, 0, 15);
+            Play.Do("press ARCamera/Camera/Gun", "wait 3.5");
+            Assert.Equal("1/5", Text("Task/count"));
+            pet.localPosition = petAt;
+            for (int i = 0; i < 30 && !Play.Shown("WindowID_Cure_Inject"); i++)
+            {
+                Play.Do("wait 1"); // about 3 s a creature
+            }
+            Assert.True(Play.Shown("WindowID_Cure_Inject"));
+            AndroidJavaObject.Calls.Clear();
+            Play.Do("release", "wait 2"); // letting go of the gun is a tap too: one shot
+            Assert.Single(AndroidJavaObject.Calls, c => c == "SendBleCommand 55010148".PadRight(55, '0'));
+            Assert.Equal(0.2f, Play.Find("UICure_Inject/LifeBar").GetComponent<UIProgressBar>().value, 3);
+            Play.Do("ar lost", "wait 0.5");
+            Assert.True(Play.Shown("WindowID_Scan"));
+            Play.Do("ar found", "wait 1");
+            Assert.True(Play.Shown("WindowID_Cure_Inject"));
+            Assert.Equal(0.2f, Play.Find("UICure_Inject/LifeBar").GetComponent<UIProgressBar>().value, 3);
+            for (int i = 0; i < 4; i++)
+            {
+                Play.Do("tap ARCamera/Camera/Gun", "wait 2");
+            }
+            Assert.Equal(0, GameData.curPlayer.mPet.sickID);
+            Assert.Contains(AndroidJavaObject.Calls, c => Regex.IsMatch(c, "^SendBleCommand 5501011[123]0+$"));
+            for (int i = 0; i < 16 && !UIManager.GetInstance().energyStar.activeInHierarchy; i++)
+            {
+                Play.Do("wait 0.5"); // the cure effect, the fade, the main screen: the star brings the gain
+            }
+            Assert.True(Play.Shown("WindowID_Main"));
+            Assert.True(UIManager.GetInstance().energyStar.activeInHierarchy);
+            int gain = CureEnergy();
+            Assert.Equal(MoodGain(), gain); // the mood sent, the gain saved and the gain shown are one roll
+            Play.Do("wait 5");
+            Assert.Equal(0.085f + 0.765f * GameData.curPlayer.mPet.energyList[2] / GameData.GetChangeTotalValue(UIMain.FunType.Fun_Cure),
+                Play.Find("BtnCure/energyPro").GetComponent<UISlider>().value, 2);
 
-        SaveTests.LoadPet();
-        Assert.Equal(0, GameData.curPlayer.mPet.sickID);
-        Assert.Equal(gain, CureEnergy());
+            SaveTests.LoadPet();
+            Assert.Equal(0, GameData.curPlayer.mPet.sickID);
+            Assert.Equal(gain, CureEnergy());
+        }
     }
 
     [Fact]
@@ -169,9 +194,21 @@ public class CureTests
     }
 
     [Fact]
-    public void AWrongFoodFailsAndTheFoodsComeAgainTheRightOneCuresThePetForGood()
+    public void BackFromTheFoodsShowsWhatItSavedAWrongFoodFailsAndTheFoodsComeAgainTheRightOneCuresThePetForGood()
     {
         Scan(2);
+        Play.Do("wait 5.5", "wait 5.5");
+        Assert.True(Play.Shown("WindowID_Cure_Food"));
+        UICure_Food window = Play.Find("UICure_Food").GetComponent<UICure_Food>();
+        int[] wrongMoods = window.wrongProbArray;
+        window.wrongProbArray = new[] { 0, 0, 1, 0, 0 }; // a mood that brings energy, whenever one is rolled
+        string printed = Play.Do("tap UICure_Food/btnBack/btn", "wait 2");
+        Assert.True(Play.Shown("WindowID_Main"));
+        Assert.Equal(0, CureEnergy());
+        Assert.Contains("energyVal is 0", printed); // the main screen is handed what was saved: nothing
+        window.wrongProbArray = wrongMoods;
+        Play.Do("tap BtnCure");
+        SaveTests.Toy(DizuoReady);
         Play.Do("wait 5.5", "wait 5.5");
         Assert.True(Play.Shown("WindowID_Cure_Food"));
         Assert.Equal("肚子疼", Text("nameBg/name"));
