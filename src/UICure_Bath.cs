@@ -99,15 +99,15 @@ public class UICure_Bath :UIBaseWindow{
 	}
 
 	/// <summary>
-	/// Weighted pick over 0..total inclusive. With {0,0,20,65,15}, r = 100 lands on the last index,
-	/// giving it one extra chance out of 101.
+	/// Weighted pick over 0..total - 1. With {0,0,20,65,15}, r 85-99 lands on the last index; only
+	/// all-zero weights fall through to it.
 	/// </summary>
 	ConfigData.Emotion GetEmotionType (int[] probs) {
 		int total = 0;
 		for (int i = 0; i < probs.Length; i++) {
 			total += probs [i];
 		}
-		int r = Random.Range (0, total + 1);
+		int r = Random.Range (0, total);
 		for (int i = 0; i < probs.Length; i++) {
 			if (r < probs [i]) {
 				return (ConfigData.Emotion)i;
@@ -152,7 +152,8 @@ public class UICure_Bath :UIBaseWindow{
 			// Cure applies as soon as the message arrives, independent of the effect finishing.
 			GameData.curPlayer.mPet.sickID = 0;
 			recover.gameObject.SetActive(true);
-			SendBleCmd (GetEmotionType (randomProbArray));
+			int energyValue = CalcEnergyValue();
+			SendBleCmd (emotion);
 			recover.GetComponentInChildren<TweenAlpha>().SetOnFinished(new EventDelegate(() =>
 				{
 
@@ -163,7 +164,6 @@ public class UICure_Bath :UIBaseWindow{
 						// on the new scene's UI.
 						GameManager.Instance.LoadGameScene("MainScene" , ()=>{
 							UIManager.GetInstance().CleanUp();
-							int energyValue = CalcEnergyValue();
 							GameData.SaveEnergy (UIMain.FunType.Fun_Cure , energyValue);
 							System.Collections.Generic.Dictionary<string,string> DicE = new System.Collections.Generic.Dictionary<string, string>();
 							DicE["功能名称"] = "上厕所治疗";

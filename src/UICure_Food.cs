@@ -227,12 +227,13 @@ public class UICure_Food : UIBaseWindow
                 cureFail.gameObject.SetActive(true);
                 energyValue += CalcEnergyValue();
                 SendBleCmd(emotion);
-                // A wrong food accumulates energy and reopens this same window, which rebuilds the
+                // A wrong food saves its energy and reopens this same window, which rebuilds the
                 // food grid with the same needFoodID and foodList.
                 cureFail.GetComponent<TweenScale>().SetOnFinished(new EventDelegate(() =>
                 {
                     cureFail.gameObject.SetActive(false);
                     GameData.SaveEnergy(UIMain.FunType.Fun_Cure, energyValue);
+                    energyValue = 0;
                     // Hiding first removes the message registration, so ShowWindow can register
                     // again and restart FillCureFoodItem.
                     UIManager.GetInstance().HideWindow(WindowID.WindowID_Cure_Food);
@@ -412,7 +413,7 @@ public class UICure_Food : UIBaseWindow
             };
             showInit = true;    
         }
-        // Without data, the previous sickness, foods and energy stay as they were. That is what
+        // Without data, the previous sickness and foods stay as they were. That is what
         // the null reopen after a wrong food relies on.
         if (winData != null)
         {

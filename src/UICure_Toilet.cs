@@ -38,7 +38,7 @@ public class UICure_Toilet : UIBaseWindow
 			GameManager.Instance.LoadGameScene ("MainScene" ,()=>{
 
 				UIManager.GetInstance().ShowWindow(WindowID.WindowID_Main, new ShowWindowData(null));
-				EnergyDecreaseUtility.instance.DoEnergyDecrease(UIMain.FunType.Fun_Toilet);
+				EnergyDecreaseUtility.instance.DoEnergyDecrease(UIMain.FunType.Fun_Cure);
 			});
     	};
 
@@ -170,7 +170,7 @@ public class UICure_Toilet : UIBaseWindow
 					// Rolled with the mood sent above, so the main window receives the same
 					// value that is saved.
                        		 UIManager.GetInstance().ShowWindow(WindowID.WindowID_Main, new ShowWindowData(new object[] { 3, energyValue }));
-                        	EnergyDecreaseUtility.instance.DoEnergyDecrease(UIMain.FunType.Fun_Toilet);
+                        	EnergyDecreaseUtility.instance.DoEnergyDecrease(UIMain.FunType.Fun_Cure);
 				GameData.SaveEnergy (UIMain.FunType.Fun_Cure , energyValue);
 							System.Collections.Generic.Dictionary<string,string> DicE = new System.Collections.Generic.Dictionary<string, string>();
 							DicE["功能名称"] = "上厕所治疗";

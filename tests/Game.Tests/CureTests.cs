@@ -171,6 +171,7 @@ public class CureTests
         Play.Do("wait 3");
         Assert.True(Play.Shown("WindowID_Main"));
         Assert.True(CureEnergy() > 0);
+        Assert.Equal(MoodGain(), CureEnergy()); // the mood sent and the gain saved are one roll
         int total = GameData.GetChangeTotalValue(UIMain.FunType.Fun_Cure);
         GameData.curPlayer.mPet.energyList[2] = total - 1;
         Play.Do("wait 7205");
@@ -218,10 +219,15 @@ public class CureTests
         string need = Text("TitleBg/Title");
         int right = ConfigData.instance.cureFoodConfig.Select(c => c.id).First(k => need == "治疗需要1个" + ConfigData.instance.itemsConfig[k].name);
 
+        window = Play.Find("UICure_Food").GetComponent<UICure_Food>();
+        window.wrongProbArray = new[] { 0, 0, 1, 0, 0 };
         Feed(ConfigData.instance.cureFoodConfig.Select(c => c.id).First(k => k != right), () => Play.Find("UICure_Food/CureFail") != null);
         Assert.NotNull(Play.Find("UICure_Food/CureFail"));
         Assert.Equal(2, GameData.curPlayer.mPet.sickID);
         Play.Do("wait 1.5");
+        window.wrongProbArray = wrongMoods;
+        int wrongGain = CureEnergy();
+        Assert.True(wrongGain > 0);
         Assert.True(Play.Shown("WindowID_Cure_Food"));
         Assert.Equal(need, Text("TitleBg/Title"));
         Assert.Equal(foods.Length, Play.Find("ScrollView/Grid").transform.childCount);
@@ -231,7 +237,7 @@ public class CureTests
         Play.Do("wait 4");
         Assert.True(Play.Shown("WindowID_Main"));
         int gain = CureEnergy();
-        Assert.True(gain > 0);
+        Assert.Equal(wrongGain + MoodGain(), gain); // the wrong food's gain is saved once
         SaveTests.LoadPet();
         Assert.Equal(0, GameData.curPlayer.mPet.sickID);
         Assert.Equal(gain, CureEnergy());
