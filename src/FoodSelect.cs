@@ -98,6 +98,7 @@ public class FoodSelect : MonoBehaviour
         newFood.Clear();
         ownAmount = 0;
         unBuyAmount = 0;
+        rightmostFood = null;
         foreach (ConfigData.CFoodItem item in ConfigData.instance.foodsConfig[type])
         {
             //先判断具有的、解锁的食物，再去解锁
@@ -271,7 +272,7 @@ public class FoodSelect : MonoBehaviour
         // If every dish fit on screen, the last one is the right end and the ring does not loop.
         if (rightmostFood == null)
             rightmostFood = lastItem;
-        else if (needMutiRefresh && rightmostFood.food.id != tableFoods[tableFoods.Count - 1].id)
+        else if (needMutiRefresh && rightmostFood.listIndex != tableFoods.Count - 1)
         {
             if (tableFoods[tableFoods.Count - 1].state == 0)
             {
@@ -287,6 +288,8 @@ public class FoodSelect : MonoBehaviour
                     tableFood0.Darkness();
                     GetUnbuyObj(tableFood0.transform);
                 }
+                else
+                    tableFood0.Brightness();
             }
 
             nextPos = rightmostFood.last.food.transform.position;
@@ -369,7 +372,7 @@ public class FoodSelect : MonoBehaviour
     /// <summary>
     /// Re-runs the unlock check for the shown type after the pet levels up. It moves each newly
     /// qualifying food into the slot just after the current owned and purchasable blocks and
-    /// increments unBuyAmount, for both free and priced items.
+    /// increments unBuyAmount; a free one then swaps to the end of the owned block instead.
     /// </summary>
     public void CheckNewUnlock()
     {
@@ -402,6 +405,8 @@ public class FoodSelect : MonoBehaviour
                         tableFoods[ownAmount + unBuyAmount++] = tc;
                         if (item.price == 0)
                         {
+                            tableFoods[ownAmount + --unBuyAmount] = tableFoods[ownAmount];
+                            tableFoods[ownAmount++] = tc;
                             haveFoods.Add(item.id);
                             newFood.Add(item.id);
                             item.state = 2;
@@ -1150,7 +1155,7 @@ public class FoodSelect : MonoBehaviour
     /// <summary>
     /// This is a two-stage roll. Pet type and food subType give like, hate and normal weights, with
     /// normal = 100 − like − hate. A like result then rolls Vhappy against Happy using the food's
-    /// likeChance. An unhappy result rolls the same pair using hateChance.
+    /// likeChance. An unhappy result rolls Vunhappy against Unhappy using hateChance.
     /// </summary>
     private int CalcEnergyValue()
     {
@@ -1170,8 +1175,8 @@ public class FoodSelect : MonoBehaviour
         }
         else if (emotion == ConfigData.Emotion.Unhappy)
         {
-            detailItem.AddItem(ConfigData.Emotion.Vhappy, clickFood.config.hateChance);
-            detailItem.AddItem(ConfigData.Emotion.Happy, 100f - clickFood.config.hateChance);
+            detailItem.AddItem(ConfigData.Emotion.Vunhappy, clickFood.config.hateChance);
+            detailItem.AddItem(ConfigData.Emotion.Unhappy, 100f - clickFood.config.hateChance);
             emotion = detailItem.GetItem();
         }
         int result = 0;

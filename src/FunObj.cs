@@ -92,9 +92,9 @@ public class FunObj : MonoBehaviour
 
     public virtual void CancelOutline()
     {
-        // Clears the outline on the shared material itself, so every user of that asset loses it
-        // too.
-        this.sharedMat.SetColor("_OutlineColor", Color.clear);
+        // Clears the outline on the private material, where Outline set it, so a later Darkness
+        // does not bring it back; the shared asset is left alone.
+        this.privateMat.SetColor("_OutlineColor", Color.clear);
 
         MeshRenderer[] components = base.GetComponentsInChildren<MeshRenderer>();
         this.sharedMat.color = this.brightnessColor;

@@ -27,7 +27,7 @@ public class TestSpeed : MonoBehaviour
         transform.Translate(speed * Time.deltaTime, Space.World);
         transform.Translate(Gravity * Time.deltaTime, Space.World);
         transform.localScale = Vector3.Lerp(0.5f * Vector3.one, 3f * Vector3.one, Mathf.Clamp01(dTime / time));
-        if (dTime > time || transform.position.y < pointB.position.y)
+        if (dTime > time || (transform.position.y < pointB.position.y && speed.y + Gravity.y < 0))
         {
             transform.position = pointB.position;
         }

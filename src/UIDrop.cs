@@ -276,9 +276,9 @@ public class UIDrop : UIBaseWindow
             Gravity.y = g * dTime;
 
             //依据速度开始移动
-            model.Translate(speed * Time.deltaTime);
+            model.Translate(speed * Time.deltaTime, Space.World);
 
-            model.Translate(Gravity * Time.deltaTime);  //受重力下落
+            model.Translate(Gravity * Time.deltaTime, Space.World);  //受重力下落
             model.localScale = Vector3.Lerp(srcScale, tarScale, Mathf.Clamp01(dTime / time)); //更新缩放
 
             yield return null;
@@ -312,6 +312,7 @@ public class UIDrop : UIBaseWindow
             yield return null;
             dTime = 0; //投掷时间
             Gravity = Vector3.zero; //拆分重力向量
+            dropStart = false;
 
             speed /= 2;
 
@@ -338,9 +339,9 @@ public class UIDrop : UIBaseWindow
                 Gravity.y = g * dTime;
 
                 //依据速度开始移动
-                model.Translate(speed * Time.deltaTime);
+                model.Translate(speed * Time.deltaTime, Space.World);
 
-                model.Translate(Gravity * Time.deltaTime);  //受重力下落
+                model.Translate(Gravity * Time.deltaTime, Space.World);  //受重力下落
 
                 yield return null;
             }

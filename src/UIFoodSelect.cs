@@ -17,6 +17,8 @@ public class UIFoodSelect:UIBaseWindow
     private GameObject tips;
     void Update()
     {
+#if UNITY_EDITOR
+        // A debug shortcut, in the editor only: on a phone Escape is the back key.
         if (Input.GetKeyDown(KeyCode.Escape))
         {
             GameData.Pet cur = GameData.curPlayer.mPet;
@@ -28,6 +30,7 @@ public class UIFoodSelect:UIBaseWindow
             GameData.curPlayer.coin = 99999999;
             GameData.Save(true);
         }
+#endif
     }
 
     /// <summary>

@@ -70,6 +70,14 @@ public class FeedTests
         Play.Do("tap 1(Clone)/fuzhu", "wait 1", "ar found", "wait 1.5");
     }
 
+    // How much the pet likes and hates its staple foods (rice), in percent.
+    static void Mood(int like, int hate)
+    {
+        ConfigData.FeedEmotion e = ConfigData.instance.feedEmojiConfig[GameData.curPlayer.mPet.charType][1];
+        e.likeChance = like;
+        e.hateChance = hate;
+    }
+
     [Fact]
     public void FirstOpenShowsTheStapleRingGrantsTheFreeFoodsAndOffersTheMovie()
     {
@@ -176,9 +184,10 @@ public class FeedTests
     }
 
     [Fact]
-    public void AnOwnedDishIsScannedThrownOntoThePetAndEatenBiteByBite()
+    public void AnOwnedDishIsScannedThrownOntoThePetAndEatenBiteByBiteAndADislikedOneGivesNoEnergy()
     {
         Open();
+        Mood(100, 0);
         int before = GameData.curPlayer.mPet.energyList[1];
         Play.Do("tap 1(Clone)/fuzhu", "wait 1");
         Assert.True(Play.Shown("WindowID_Scan"));
@@ -191,7 +200,19 @@ public class FeedTests
         // A slow drag only moves the dish; a fast upward swipe throws it.
         Play.Do("touch 1(Clone)/fuzhu", "move 0 300 1", "lift", "wait 4");
         Assert.DoesNotContain(FeedEvent, AndroidJavaObject.Calls);
-        Play.Do("touch 1(Clone)/fuzhu", "move 0 600 0.1", "lift", "wait 5");
+        Play.Do("touch 1(Clone)/fuzhu", "move 0 600 0.1", "lift");
+        // It flies straight at the platform, never turning back toward the camera, then bounces in place.
+        Transform dish = Play.Find("UIDrop/1(Clone)").transform;
+        Vector3 target = ARManager.instance.feedPosition.position;
+        float away = float.MaxValue;
+        for (int k = 0; k < 60; k++)
+        {
+            Play.Do("wait 0.1");
+            Vector3 d = dish.position - target;
+            d.y = 0;
+            Assert.True(d.magnitude <= away + 0.001f);
+            away = d.magnitude;
+        }
         Assert.Contains(FeedEvent, AndroidJavaObject.Calls);
         Assert.Equal(ARManager.instance.feedPosition.position, Play.Find("UIDrop/1(Clone)").transform.position);
         Play.Do("wait 2");
@@ -208,6 +229,22 @@ public class FeedTests
         Assert.Equal(before + gain, Saved().mPet.energyList[1]);
         Assert.True(Play.Find("BtnFeed/energyPro").GetComponent<UISlider>().value > 0.1f);
         Assert.True(FeedDecays());
+
+        // A pet that dislikes rice gains nothing from it, and the toy shows the dislike or the disgust.
+        Mood(0, 100);
+        before = GameData.curPlayer.mPet.energyList[1];
+        int egg = GameData.curPlayer.mPet.eggEnergy;
+        Play.Do("tap BtnPan/BtnFeed");
+        SaveTests.Toy(DizuoReady);
+        Play.Do("wait 3");
+        ToDrop();
+        Play.Do("touch 1(Clone)/fuzhu", "move 0 600 0.1", "lift", "wait 7");
+        SaveTests.Toy("nfcstatus5501010000000000000000000000000000000000");
+        Play.Do("wait 10");
+        Assert.True(Play.Shown("WindowID_Main"));
+        Assert.True(GameData.curPlayer.mPet.energyList[1] <= before);
+        Assert.Equal(egg, GameData.curPlayer.mPet.eggEnergy);
+        Assert.Contains(AndroidJavaObject.Calls, c => c.StartsWith("SendBleCommand 5501010F") || c.StartsWith("SendBleCommand 55010110"));
     }
 
     [Fact]
@@ -244,7 +281,7 @@ public class FeedTests
     }
 
     [Fact]
-    public void ALevelFromTheToyUnlocksWhatItAllowsAndEscapeSetsTheDebugValues()
+    public void ALevelFromTheToyUnlocksWhatItAllowsAndTheBackKeyChangesNoValues()
     {
         Open();
         Play.Do("tap bar/4", "wait 5");
@@ -253,8 +290,10 @@ public class FeedTests
         Play.Do("wait 1");
         Assert.Equal(new[] { 12, 10 }, Saved().GetUnlockFoodByType(4).ToArray());
 
+        int[] levels = Enumerable.Range(1, 5).Select(GameData.curPlayer.mPet.GetLvByType).ToArray();
         Play.Do("key Escape", "wait 1");
-        Assert.Equal(99999999, Saved().coin);
-        Assert.Equal(99, Saved().mPet.GetLvByType(5));
+        Assert.Equal(1000, GameData.curPlayer.coin);
+        Assert.Equal(levels, Enumerable.Range(1, 5).Select(GameData.curPlayer.mPet.GetLvByType));
+        Assert.Equal(1000, Saved().coin);
     }
 }
