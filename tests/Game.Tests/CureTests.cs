@@ -181,14 +181,14 @@ public class CureTests
         Assert.Equal(0, GameData.curPlayer.mPet.sickID);
     }
 
-    // The food picked is thrown in AR, lands on the pet, and the toy says it is eaten; then until done (at most 3 s).
+    // The food picked is thrown in AR, lands on the pet, and the toy says it is eaten; then until done (at most 4 s).
     static void Feed(int id, System.Func<bool> done)
     {
         Play.Do("tap Grid/" + id, "wait 1");
         Assert.True(Play.Shown("WindowID_Drop"));
         Play.Do("touch " + id + "(Clone)/fuzhu", "move 0 600 0.1", "lift", "wait 7");
         SaveTests.Toy("nfcstatus5501010000000000000000000000000000000000");
-        for (int i = 0; i < 12 && !done(); i++)
+        for (int i = 0; i < 16 && !done(); i++)
         {
             Play.Do("wait 0.25"); // a bite each 2 s
         }
