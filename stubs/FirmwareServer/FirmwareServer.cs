@@ -70,7 +70,7 @@ public class FirmwareServer
         }
     }
 
-    void Answer(HttpListenerRequest req, HttpListenerResponse res)
+    protected virtual void Answer(HttpListenerRequest req, HttpListenerResponse res)
     {
         if (req.Url.AbsolutePath.EndsWith("/adminfunc.php") && req.HttpMethod == "POST")
         {

@@ -3,8 +3,6 @@ using System.IO;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -139,68 +137,29 @@ public class SettingTests
     }
 
     // A firmware server whose first download breaks off after 300 bytes, as a dropped connection does.
-    class DroppingServer
+    class DroppingServer : FirmwareServer
     {
         public readonly List<string> Ranges = new List<string>();
-        readonly HttpListener listener = new HttpListener();
-        readonly string root;
         bool dropped;
 
-        public DroppingServer()
-        {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            root = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/firmware/";
-            probe.Stop();
-            listener.Prefixes.Add(root);
-            listener.Start();
-            Environment.SetEnvironmentVariable("FIRMWARE_SERVER_URL", root + "adminfunc.php");
-            new Thread(Serve) { IsBackground = true }.Start();
-        }
+        public DroppingServer() : base("1.5", SettingTests.Firmware) { }
 
-        public void Stop()
+        protected override void Answer(HttpListenerRequest req, HttpListenerResponse res)
         {
-            listener.Close();
-        }
-
-        void Serve()
-        {
-            while (listener.IsListening)
+            if (req.HttpMethod == "GET")
             {
-                HttpListenerContext ctx;
-                try { ctx = listener.GetContext(); }
-                catch (Exception) { return; }
-                HttpListenerResponse res = ctx.Response;
-                if (ctx.Request.HttpMethod == "POST")
+                Ranges.Add(req.Headers["Range"]);
+                if (!dropped)
                 {
-                    byte[] text = System.Text.Encoding.UTF8.GetBytes(root + "OTA.bin");
-                    res.OutputStream.Write(text, 0, text.Length);
-                    res.Close();
-                    continue;
+                    dropped = true;
+                    res.ContentLength64 = Firmware.Length;
+                    res.OutputStream.Write(Firmware, 0, 300);
+                    res.OutputStream.Flush();
+                    res.Abort();
+                    return;
                 }
-                int from = 0;
-                string range = ctx.Request.Headers["Range"];
-                if (range != null)
-                {
-                    from = int.Parse(range.Substring(6).Split('-')[0]);
-                    res.StatusCode = 206;
-                }
-                res.ContentLength64 = Firmware.Length - from;
-                if (ctx.Request.HttpMethod == "GET")
-                {
-                    Ranges.Add(range);
-                    if (!dropped)
-                    {
-                        dropped = true;
-                        res.OutputStream.Write(Firmware, from, 300);
-                        res.OutputStream.Flush();
-                        res.Abort();
-                        continue;
-                    }
-                    res.OutputStream.Write(Firmware, from, Firmware.Length - from);
-                }
-                res.Close();
             }
+            base.Answer(req, res);
         }
     }
 
