@@ -46,22 +46,22 @@ public class HTTPDownLoad
 				File.Create(path).Dispose();
 			}
 			fileStream = new FileStream(path, FileMode.OpenOrCreate, FileAccess.Write);
-			long num = fileStream.Length;
+			long downloadedLength = fileStream.Length;
 			TotalLength = GetDownLoadFileSize();
 			Debug.LogFormat("fileLen:{0}",TotalLength);
-			if (num < TotalLength)
+			if (downloadedLength < TotalLength)
 			{
-				fileStream.Seek(num, SeekOrigin.Begin);
+				fileStream.Seek(downloadedLength, SeekOrigin.Begin);
 
 				HttpWebRequest httpWebRequest = WebRequest.Create(url) as HttpWebRequest;
-				httpWebRequest.AddRange(num);
+				httpWebRequest.AddRange(downloadedLength);
 				httpWebRequest.Timeout = timeout;
 
 				HttpWebResponse httpWebResponse = httpWebRequest.GetResponse() as HttpWebResponse;
 				if (httpWebResponse.StatusCode != HttpStatusCode.PartialContent)
 				{
 					// The range was ignored: the whole file comes again.
-					num = 0;
+					downloadedLength = 0;
 					fileStream.SetLength(0);
 				}
 				responseStream = httpWebResponse.GetResponseStream();
@@ -70,17 +70,17 @@ public class HTTPDownLoad
 					responseStream.ReadTimeout = timeout;
 				}
 
-				byte[] array = new byte[4096];
-				int num2 = -1;
-				while ((num2 = responseStream.Read(array, 0, array.Length)) > 0)
+				byte[] buffer = new byte[4096];
+				int readLength = -1;
+				while ((readLength = responseStream.Read(buffer, 0, buffer.Length)) > 0)
 				{
 					if (isStop)
 					{
 						break;
 					}
-					fileStream.Write(array, 0, num2);
-					num += num2;
-					Progress = (float)num * 1f / (float)TotalLength;
+					fileStream.Write(buffer, 0, readLength);
+					downloadedLength += readLength;
+					Progress = (float)downloadedLength * 1f / (float)TotalLength;
 				}
 				responseStream.Close();
 				responseStream.Dispose();
@@ -100,9 +100,9 @@ public class HTTPDownLoad
 			}
 			
 		}
-		catch (Exception obj)
+		catch (Exception ex)
 		{
-			Error = obj.Message;
+			Error = ex.Message;
 			Status = -1;
 		}
 		finally
