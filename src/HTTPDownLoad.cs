@@ -80,7 +80,7 @@ public class HTTPDownLoad
 					}
 					fileStream.Write(buffer, 0, readLength);
 					downloadedLength += readLength;
-					Progress = (float)downloadedLength * 1f / (float)TotalLength;
+					Progress = downloadedLength * 1f / TotalLength;
 				}
 				responseStream.Close();
 				responseStream.Dispose();
