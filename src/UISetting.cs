@@ -211,7 +211,7 @@ public class UISetting : UIBaseWindow
 			int size = 0;
 			bool isFileOpen = false;
 			System.IO.FileStream fs = System.IO.File.OpenRead(path);
-			totalPkNum = fs.Length / 16 + 1;
+			totalPkNum = fs.Length / PACKDATA_LEN + 1;
 			isFileOpen = true;
 			yield return new WaitForSeconds(3.0f);
 			PlatformTools.StartSendBLECommand("5530".PadRight(32,'0'));
@@ -303,7 +303,7 @@ public class UISetting : UIBaseWindow
 					isFileOpen = true;
 				}
 				long flen = fs.Length;
-				long caclen = (flen/16+1)*16;
+				long caclen = (flen/PACKDATA_LEN+1)*PACKDATA_LEN;
 				byte[] pbuf = new byte[caclen];
 				fs.Seek(0,System.IO.SeekOrigin.Begin);
 				fs.Read(pbuf, 0, (int)flen);
@@ -345,7 +345,7 @@ public class UISetting : UIBaseWindow
 		byte[] data = new byte[20];
 		System.IO.FileStream fs = System.IO.File.Open (path, System.IO.FileMode.Open);
 		long flen = fs.Length;
-		long caclen = (flen/16+1)*16;
+		long caclen = (flen/PACKDATA_LEN+1)*PACKDATA_LEN;
 		byte[] pbuf = new byte[caclen];
 		fs.Read (pbuf, 0, (int)flen);
 		for (int i=0;i<caclen - flen;i++)
