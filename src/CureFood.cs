@@ -12,7 +12,7 @@ public class CureFood : Food
 
     /// <summary>
     /// Needs child transforms "fuzhu/1".."fuzhu/3" each with a MeshRenderer, or Awake throws. This
-    /// hides Food.Awake, so InitParts and gx are not used here.
+    /// hides Food.Awake, so InitParts and pieces are not used here.
     /// </summary>
     private void Awake()
     {

@@ -13,7 +13,7 @@ public class DrinkableFood : Food
 
     /// <summary>
     /// Child "fuzhu" must hold children "1".."3" with MeshRenderers, plus the cup. Runs from
-    /// Food.Awake only while gx is empty.
+    /// Food.Awake only while pieces is empty.
     /// </summary>
     protected override void InitParts()
     {
@@ -21,7 +21,7 @@ public class DrinkableFood : Food
         for (int i = 1; i <= 3; i++)
         {
             MeshRenderer mComponent = this.root.FindChild(i.ToString()).GetComponent<MeshRenderer>();
-            this.gx.Add(mComponent);
+            this.pieces.Add(mComponent);
         }
 
         this.cup = GameUtility.FindDeepChild<MeshRenderer>(base.gameObject, "fuzhu/bubian");
@@ -110,7 +110,7 @@ public class DrinkableFood : Food
     }
 
     /// <summary>
-    /// Same 4-step count as CureFood, hiding gx[2], [1] and [0], and playing the suck sound on each
+    /// Same 4-step count as CureFood, hiding pieces[2], [1] and [0], and playing the suck sound on each
     /// sip but not on the final step.
     /// </summary>
     public override void Expend()
@@ -122,7 +122,7 @@ public class DrinkableFood : Food
 
         if (this.left >= 2)
         {
-            this.gx[left - 2].enabled = false;
+            this.pieces[left - 2].enabled = false;
             left--;
             SoundManager.instance.PlayingSound(SoundManager.SoundType.SOUND_SUCK);
         }
@@ -138,9 +138,9 @@ public class DrinkableFood : Food
     {
         base.DropReset();
 
-        for (int i = 0; i < this.gx.Count; i++)
+        for (int i = 0; i < this.pieces.Count; i++)
         {
-            this.gx[i].enabled = true;
+            this.pieces[i].enabled = true;
         }
         this.left = 4;
 

@@ -11,7 +11,7 @@ public class EatableFood : Food
         for (int i = 1; i <= 3; i++)
         {
             MeshRenderer mComponent = this.root.FindChild(i.ToString()).GetComponent<MeshRenderer>();
-            this.gx.Add(mComponent);
+            this.pieces.Add(mComponent);
         }
     }
 
@@ -24,7 +24,7 @@ public class EatableFood : Food
 
         if (this.left >= 2)
         {
-            this.gx[left - 2].enabled = false;
+            this.pieces[left - 2].enabled = false;
             left--;
             // subType 1 and 4 play the eat sound, 2 plays the bite, 5 plays the tough-food sound;
             // any other subType stays silent.
@@ -53,11 +53,11 @@ public class EatableFood : Food
     {
         base.DropReset();
 
-        for (int i = 0; i < this.gx.Count; i++)
+        for (int i = 0; i < this.pieces.Count; i++)
         {
-            this.gx[i].enabled = true;
+            this.pieces[i].enabled = true;
         }
-        // Must match the three pieces in gx plus the final step that deactivates the object.
+        // Must match the three pieces plus the final step that deactivates the object.
         this.left = 4;
 
         base.transform.localScale = this.dropScale * Vector3.one;

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Base for edible objects. gx holds the visible part meshes and left counts the uses remaining,
+/// Base for edible objects. pieces holds the visible part meshes and left counts the uses remaining,
 /// from 4 down to 0.
 /// </summary>
 public class Food : FunObj
@@ -35,7 +35,7 @@ public class Food : FunObj
 
     public Color buyColor = Color.white;
 
-    protected List<MeshRenderer> gx = new List<MeshRenderer>();
+    protected List<MeshRenderer> pieces = new List<MeshRenderer>();
     protected int left = 4;
 
     public float Radius
@@ -49,15 +49,15 @@ public class Food : FunObj
     }
 
     /// <summary>
-    /// True while any part is drawn by some camera. With an empty gx it is always false.
+    /// True while any part is drawn by some camera. With an empty pieces list it is always false.
     /// </summary>
     public bool IsVisible
     {
         get
         {
-            for (int i = 0; i < this.gx.Count; i++)
+            for (int i = 0; i < this.pieces.Count; i++)
             {
-                if (this.gx[i].isVisible)
+                if (this.pieces[i].isVisible)
                 {
                     return true;
                 }
@@ -67,11 +67,11 @@ public class Food : FunObj
     }
 
     /// <summary>
-    /// Fills gx only once; subclasses may pre-fill it or override InitParts.
+    /// Fills pieces only once; subclasses may pre-fill it or override InitParts.
     /// </summary>
     protected virtual void Awake()
     {
-        if (this.gx.Count == 0)
+        if (this.pieces.Count == 0)
         {
             this.InitParts();
         }
@@ -120,7 +120,7 @@ public class Food : FunObj
 
     protected virtual void InitParts()
     {
-        base.GetComponentsInChildren<MeshRenderer>(this.gx);
+        base.GetComponentsInChildren<MeshRenderer>(this.pieces);
     }
 
     public override void Brightness()
