@@ -204,7 +204,7 @@ public class UIDrop : UIBaseWindow
                             // Law of cosines gives the angle at lastPos between the swipe and the
                             // target. If b or c is 0 this divides by zero.
                             float cosA = (Mathf.Pow(b, 2) + Mathf.Pow(c, 2) - Mathf.Pow(a, 2)) / (2 * c * b);
-                            float degree = Mathf.Acos(cosA) * 57.29578f;
+                            float degree = Mathf.Acos(cosA) * Mathf.Rad2Deg;
 
                             //快速向上滑动
                             base.StartCoroutine("Drop");
