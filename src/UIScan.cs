@@ -51,7 +51,7 @@ public class UIScan : UIBaseWindow
 
         base.InitWindowOnAwake();
 
-        mask = (GameUtility.FindDeepChild(this.gameObject, "mask") as Transform).gameObject;
+        mask = GameUtility.FindDeepChild(this.gameObject, "mask").gameObject;
         UIEventListener.Get(mask).onClick = (GameObject a) => 
         {
             Vuforia.CameraDevice.Instance.SetFocusMode(Vuforia.CameraDevice.FocusMode.FOCUS_MODE_TRIGGERAUTO);
