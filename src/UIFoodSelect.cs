@@ -35,7 +35,7 @@ public class UIFoodSelect:UIBaseWindow
 
     /// <summary>
     /// Plays the feeding tutorial movie and marks it watched only if it ran close to full length.
-    /// With FEED_MOVIE_DURATION of 30, playback must last over 28 seconds. A shorter run counts as
+    /// With FEED_MOVIE_DURATION of 56, playback must last over 54 seconds. A shorter run counts as
     /// skipped: the flag stays 0 and a note points the player to Help.
     /// </summary>
     private IEnumerator PlayVedio(string path)
