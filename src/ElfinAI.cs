@@ -242,7 +242,7 @@ public class ElfinAI : MonoBehaviour
 
                     Gravity = Vector3.zero;
 
-                    Vector3 tarPos = GunLogic.instance.gun.transform.position, srcPos = ARManager.instance.target.transform.position;
+                    Vector3 srcPos = GunLogic.instance.gun.transform.position, tarPos = ARManager.instance.target.transform.position;
 
                     // dTime accumulates across frames and is never reset here, so a pooled
                     // instance that flies again starts with the previous dTime unless it is
@@ -257,7 +257,7 @@ public class ElfinAI : MonoBehaviour
                     // Finishes either on reaching the target or, in the last 0.5 s of the planned
                     // flight, once the creature drops below the target's height, so it cannot fall
                     // forever after missing.
-                    if (Vector3.Distance(transform.position, srcPos) < 1f || (dTime > time - 0.5f && transform.position.y < srcPos.y))
+                    if (Vector3.Distance(transform.position, tarPos) < 1f || (dTime > time - 0.5f && transform.position.y < tarPos.y))
                     {
                         elfinState = ElfinState.None;
                         SpawnPool pool = PathologicalGames.PoolManager.Pools["Elfin"];
