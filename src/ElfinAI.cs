@@ -44,7 +44,7 @@ public class ElfinAI : MonoBehaviour
     /// <summary>
     /// Tracks which model is shown so SetModelState runs only on a change, not every frame.
     /// </summary>
-    ElfinModelState cureState = ElfinModelState.Elfin_Type;
+    ElfinModelState modelState = ElfinModelState.Elfin_Type;
 
     Vector3 srcPos, tarPos;
     Vector3 speed;
@@ -77,7 +77,7 @@ public class ElfinAI : MonoBehaviour
 
     public void SetModelState(ElfinModelState type)
     {
-        cureState = type;
+        modelState = type;
 
         if (type == ElfinModelState.Ball_Type)
         {
@@ -113,7 +113,7 @@ public class ElfinAI : MonoBehaviour
                     }
                     elfinState = ElfinState.Shake;
 
-                    if (cureState == ElfinModelState.Elfin_Type)
+                    if (modelState == ElfinModelState.Elfin_Type)
                     {
                         SetModelState(ElfinModelState.Ball_Type);
                     }
@@ -128,7 +128,7 @@ public class ElfinAI : MonoBehaviour
                     elfinState = ElfinState.RandomMove;
                     hitTime = 0;
 
-                    if (cureState == ElfinModelState.Ball_Type)
+                    if (modelState == ElfinModelState.Ball_Type)
                     {
                         SetModelState(ElfinModelState.Elfin_Type);
                     }
@@ -142,7 +142,7 @@ public class ElfinAI : MonoBehaviour
                 elfinState = ElfinState.MoveToGun;
                 hitTime = 0;
 
-                if (cureState == ElfinModelState.Elfin_Type)
+                if (modelState == ElfinModelState.Elfin_Type)
                 {
                     SetModelState(ElfinModelState.Ball_Type);
                 }
@@ -154,7 +154,7 @@ public class ElfinAI : MonoBehaviour
             // other state each frame.
             elfinState = ElfinState.JumpToPet;
 
-            if (cureState == ElfinModelState.Elfin_Type)
+            if (modelState == ElfinModelState.Elfin_Type)
             {
                 SetModelState(ElfinModelState.Ball_Type);
             }
@@ -213,7 +213,7 @@ public class ElfinAI : MonoBehaviour
                 }
             case ElfinState.BackToAim:
                 {
-                    if (cureState == ElfinModelState.Ball_Type)
+                    if (modelState == ElfinModelState.Ball_Type)
                     {
                         SetModelState(ElfinModelState.Elfin_Type);
                     }
