@@ -191,13 +191,13 @@ public class UICure_Inject : UIBaseWindow
                     PathologicalGames.SpawnPool elfinPool = PathologicalGames.PoolManager.Pools["Elfin"];
                     // The pool prefab name depends on taskElfinType, so every type needs an
                     // ElfinItem_<type> prefab in the Elfin pool.
-                    Transform temp = elfinPool.Spawn(elfinPool.prefabs["ElfinItem_" + taskList[i].taskElfinType], GunLogic.instance.gun.transform.position, Quaternion.identity);
-                    temp.GetComponent<ElfinAI>().SetModelState(ElfinAI.ElfinModelState.Ball_Type);
-                    temp.GetComponent<ElfinAI>().canBeCollect = false;
+                    Transform elfin = elfinPool.Spawn(elfinPool.prefabs["ElfinItem_" + taskList[i].taskElfinType], GunLogic.instance.gun.transform.position, Quaternion.identity);
+                    elfin.GetComponent<ElfinAI>().SetModelState(ElfinAI.ElfinModelState.Ball_Type);
+                    elfin.GetComponent<ElfinAI>().canBeCollect = false;
                     // The spawned creature cannot be re-collected and goes straight to the pet.
                     // Its arrival presumably sends the finish message counted below.
-                    temp.GetComponent<ElfinAI>().elfinState = ElfinAI.ElfinState.JumpToPet;
-                    temp.GetComponent<ElfinAI>().dTime = 0f;
+                    elfin.GetComponent<ElfinAI>().elfinState = ElfinAI.ElfinState.JumpToPet;
+                    elfin.GetComponent<ElfinAI>().dTime = 0f;
                     break;
                 }
             }
