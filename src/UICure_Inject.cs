@@ -225,7 +225,7 @@ public class UICure_Inject : UIBaseWindow
                             GameData.SaveEnergy(UIMain.FunType.Fun_Cure, energyValue);
                             GameManager.Instance.LoadGameScene("MainScene", () =>
                             {
-                                UIManager.GetInstance().ShowWindow(WindowID.WindowID_Main, new ShowWindowData(new object[] { 3, energyValue }));
+                                UIManager.GetInstance().ShowWindow(WindowID.WindowID_Main, new ShowWindowData(new object[] { UIMain.FunType.Fun_Cure, energyValue }));
                                 EnergyDecreaseUtility.instance.DoEnergyDecrease(UIMain.FunType.Fun_Cure);
                                 Facade.Instance.SendMessageCommand("CureComplete",null);
                             });
