@@ -168,7 +168,7 @@ public class UICure_Bath :UIBaseWindow{
 							System.Collections.Generic.Dictionary<string,string> DicE = new System.Collections.Generic.Dictionary<string, string>();
 							DicE["功能名称"] = "上厕所治疗";
 							Umeng.Analytics.Event("functions_finish_cnt" , DicE);
-							UIManager.GetInstance().ShowWindow(WindowID.WindowID_Main, new ShowWindowData(new object[] { 3, energyValue }));
+							UIManager.GetInstance().ShowWindow(WindowID.WindowID_Main, new ShowWindowData(new object[] { UIMain.FunType.Fun_Cure, energyValue }));
 
 							EnergyDecreaseUtility.instance.DoEnergyDecrease(UIMain.FunType.Fun_Cure);
 							// Broadcast last, after energy is saved and the main window is shown,
