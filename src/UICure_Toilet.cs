@@ -169,7 +169,7 @@ public class UICure_Toilet : UIBaseWindow
 			       	UIManager.GetInstance().CleanUp();
 					// Rolled with the mood sent above, so the main window receives the same
 					// value that is saved.
-                       		 UIManager.GetInstance().ShowWindow(WindowID.WindowID_Main, new ShowWindowData(new object[] { 3, energyValue }));
+                       		 UIManager.GetInstance().ShowWindow(WindowID.WindowID_Main, new ShowWindowData(new object[] { UIMain.FunType.Fun_Cure, energyValue }));
                         	EnergyDecreaseUtility.instance.DoEnergyDecrease(UIMain.FunType.Fun_Cure);
 				GameData.SaveEnergy (UIMain.FunType.Fun_Cure , energyValue);
 							System.Collections.Generic.Dictionary<string,string> DicE = new System.Collections.Generic.Dictionary<string, string>();
