@@ -48,8 +48,8 @@ public class UITrain : UIBaseWindow
         for (int i = 0; i < grid.transform.childCount; i++)
         {
             Transform item = grid.transform.GetChild(i);
-            TrainItem zi = item.GetComponent<TrainItem>();
-            zi.Init(i);
+            TrainItem trainItem = item.GetComponent<TrainItem>();
+            trainItem.Init(i);
         }
     }
 
