@@ -18,7 +18,7 @@ public class UITrain : UIBaseWindow
         RegisterMessage(this, "PetCharLevelUp");
         grid = GameUtility.FindDeepChild<UIGrid>(gameObject, "Scroll View/Grid");
         btnBack = GameUtility.FindDeepChild(gameObject, "BtnBack").gameObject;
-        UIEventListener.Get(btnBack).onClick = (UIEventListener.VoidDelegate)
+        UIEventListener.Get(btnBack).onClick =
             ((go) =>
             {
                 UIManager.GetInstance().ReturnWindow();
