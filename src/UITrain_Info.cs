@@ -45,7 +45,7 @@ public class UITrain_Info : UIBaseWindow
         micObj = GameUtility.FindDeepChild(gameObject, "BgContent/MicObj").gameObject;
         level = GameUtility.FindDeepChild<UILabel>(gameObject, "BgContent/LevelBg/Label");
 
-        UIEventListener.Get(btnBack).onClick = (UIEventListener.VoidDelegate)
+        UIEventListener.Get(btnBack).onClick =
             ((go) =>
             {
                 UIManager.GetInstance().ReturnWindow();
