@@ -34,7 +34,7 @@ public class UITrain_Progress : UIBaseWindow
         gou2 = GameUtility.FindDeepChild(gameObject, "Content/radio2/gou").gameObject;
         gou3 = GameUtility.FindDeepChild(gameObject, "Content/radio3/gou").gameObject;
         recover = GameUtility.FindDeepChild(gameObject, "WordEffPan").gameObject;
-        UIEventListener.Get(btnBack).onClick = (UIEventListener.VoidDelegate)
+        UIEventListener.Get(btnBack).onClick =
             ((go) =>
             {
                 UIManager.GetInstance().ReturnWindow();
