@@ -115,7 +115,7 @@ public class Toilet : MonoBehaviour, IView
         // Keeps the vertical view that a 16:9 screen would get: 0.4276 rad is half of about 49
         // degrees, and 57.2957764 turns radians into degrees. On a 16:9 screen the ratio term is 1
         // and the FOV stays about 49 degrees. Taller screens give a wider FOV.
-        toiletCam.fieldOfView = Mathf.Atan(Mathf.Tan(0.427605664f) * 16f / ((float)Screen.width * 9f / Screen.height)) * 2 * 57.2957764f;
+        toiletCam.fieldOfView = Mathf.Atan(Mathf.Tan(0.427605664f) * 16f / (Screen.width * 9f / Screen.height)) * 2 * 57.2957764f;
         
         Renderer[] renderers = this.GetComponentsInChildren<Renderer>();
 
