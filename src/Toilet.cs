@@ -531,7 +531,7 @@ public class Toilet : MonoBehaviour, IView
         {
             GameManager.Instance.LoadGameScene("MainScene", () =>
             {
-                UIManager.GetInstance().ShowWindow(WindowID.WindowID_Main, new ShowWindowData(4, changeVal));
+                UIManager.GetInstance().ShowWindow(WindowID.WindowID_Main, new ShowWindowData((int)UIMain.FunType.Fun_Toilet, changeVal));
                 EnergyDecreaseUtility.instance.DoEnergyDecrease(UIMain.FunType.Fun_Toilet);
                 Dictionary<string, string> mapAttribute = new Dictionary<string, string> { { "功能名称", "上厕所功能" } };
                 Umeng.Analytics.Event("functions_finish_cnt", mapAttribute);
@@ -697,7 +697,7 @@ public class Toilet : MonoBehaviour, IView
             {
                 GameManager.Instance.LoadGameScene("MainScene", () =>
                 {
-                    UIManager.GetInstance().ShowWindow(WindowID.WindowID_Main, new ShowWindowData(4, changeVal));
+                    UIManager.GetInstance().ShowWindow(WindowID.WindowID_Main, new ShowWindowData((int)UIMain.FunType.Fun_Toilet, changeVal));
                     EnergyDecreaseUtility.instance.DoEnergyDecrease(UIMain.FunType.Fun_Toilet);
                     Dictionary<string, string> mapAttribute = new Dictionary<string, string> { { "功能名称", "上厕所功能" } };
                     Umeng.Analytics.Event("functions_finish_cnt", mapAttribute);
