@@ -18,7 +18,7 @@ public class UITrain : UIBaseWindow
         RegisterMessage(this, "PetCharLevelUp");
         grid = GameUtility.FindDeepChild<UIGrid>(gameObject, "Scroll View/Grid");
         btnBack = GameUtility.FindDeepChild(gameObject, "BtnBack").gameObject;
-        UIEventListener.Get(btnBack).onClick = (UIEventListener.VoidDelegate)
+        UIEventListener.Get(btnBack).onClick =
             ((go) =>
             {
                 UIManager.GetInstance().ReturnWindow();
@@ -48,8 +48,8 @@ public class UITrain : UIBaseWindow
         for (int i = 0; i < grid.transform.childCount; i++)
         {
             Transform item = grid.transform.GetChild(i);
-            TrainItem zi = item.GetComponent<TrainItem>();
-            zi.Init(i);
+            TrainItem trainItem = item.GetComponent<TrainItem>();
+            trainItem.Init(i);
         }
     }
 
