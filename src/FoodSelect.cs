@@ -812,7 +812,7 @@ public class FoodSelect : MonoBehaviour
         ARManager.instance.StopDeviceCamera();
         ARManager.instance.StopTrack();
         GameManager.Instance.LoadGameScene("MainScene", () => {
-            UIManager.GetInstance().ShowWindow(WindowID.WindowID_Main, new ShowWindowData(new object[] { 2, fVal }));
+            UIManager.GetInstance().ShowWindow(WindowID.WindowID_Main, new ShowWindowData(new object[] { (int)UIMain.FunType.Fun_Feed, fVal }));
             EnergyDecreaseUtility.instance.DoEnergyDecrease(UIMain.FunType.Fun_Feed);
             Dictionary<string, string> nDictionary = new Dictionary<string, string>();
             nDictionary["功能名称"] = "喂食功能";
