@@ -19,15 +19,15 @@ namespace Context.Core
 		public void Motion()
 		{
 			List<Vector2> list = new List<Vector2>();
-			int num = 0;
+			int lastIndex = 0;
 			int count = this.swipeDatas.Count;
-			list.Add(this.swipeDatas[num]);
+			list.Add(this.swipeDatas[lastIndex]);
 			for (int i = 0; i < count; i++)
 			{
-				if (Vector2.Distance(this.swipeDatas[num], this.swipeDatas[i]) > 10f)
+				if (Vector2.Distance(this.swipeDatas[lastIndex], this.swipeDatas[i]) > 10f)
 				{
-					num = i;
-					list.Add(this.swipeDatas[num]);
+					lastIndex = i;
+					list.Add(this.swipeDatas[lastIndex]);
 				}
 			}
 			this.swipeDatas = list;
@@ -37,21 +37,21 @@ namespace Context.Core
 		private void ParseDirection()
 		{
 			this.dirsArr = new List<float>();
-			int num = this.swipeDatas.Count;
-			for (int i = 0; i < num - 1; i++)
+			int count = this.swipeDatas.Count;
+			for (int i = 0; i < count - 1; i++)
 			{
-				Vector2 vector = this.swipeDatas[i];
-				Vector2 vector2 = this.swipeDatas[i + 1];
-				Vector2 vector3 = new Vector2(vector.x - vector2.x, vector.y - vector2.y);
-				float f = Vector2.Distance(vector, vector2);
-				float num2 = Mathf.Asin(vector3.y / f);
-				float num3 = num2 * 57.29578f;
-				int quadrant = this.Quadrant(vector, vector2);
-				int value = this.GetDirByAngQuad(num3, quadrant);
-				this.dirsArr.Add((float)value);
+				Vector2 p1 = this.swipeDatas[i];
+				Vector2 p2 = this.swipeDatas[i + 1];
+				Vector2 delta = new Vector2(p1.x - p2.x, p1.y - p2.y);
+				float distance = Vector2.Distance(p1, p2);
+				float radians = Mathf.Asin(delta.y / distance);
+				float degrees = radians * 57.29578f;
+				int quadrant = this.Quadrant(p1, p2);
+				int dir = this.GetDirByAngQuad(degrees, quadrant);
+				this.dirsArr.Add((float)dir);
 			}
-			string str = this.RepDiff();
-			this.JudgeIfCircle(str);
+			string dirs = this.RepDiff();
+			this.JudgeIfCircle(dirs);
 		}
 
 		private int Quadrant(Vector2 p1, Vector2 p2)
@@ -122,54 +122,54 @@ namespace Context.Core
 
 		private string RepDiff()
 		{
-			string text = string.Empty;
+			string dirs = string.Empty;
 			int count = this.dirsArr.Count;
-			int num = 0;
+			int lastDir = 0;
 			for (int i = 0; i < count; i++)
 			{
-				if (num != this.dirsArr[i])
+				if (lastDir != this.dirsArr[i])
 				{
-					num = (int)this.dirsArr[i];
-					text += this.dirsArr[i];
+					lastDir = (int)this.dirsArr[i];
+					dirs += this.dirsArr[i];
 				}
 			}
-			return text;
+			return dirs;
 		}
 
-		private void JudgeIfCircle(string str)
+		private void JudgeIfCircle(string dirs)
 		{
 			List<int> list = new List<int>();
-			for (int i = 0; i < str.Length; i++)
+			for (int i = 0; i < dirs.Length; i++)
 			{
-				list.Add(int.Parse(str[i].ToString()));
+				list.Add(int.Parse(dirs[i].ToString()));
 			}
-			int num = 0;
-			int num2 = 0;
+			int descDoubleBreaks = 0;
+			int descBreaks = 0;
 			for (int j = 0; j < list.Count - 1; j++)
 			{
 				if (j > 0 && list[j - 1] - list[j] != 1 && list[j] - list[j + 1] != 1)
 				{
-					num++;
+					descDoubleBreaks++;
 				}
 				if (list[j] - list[j + 1] != 1)
 				{
-					num2++;
+					descBreaks++;
 				}
 			}
-			int num3 = 0;
-			int num4 = 0;
+			int ascDoubleBreaks = 0;
+			int ascBreaks = 0;
 			for (int k = 0; k < list.Count - 1; k++)
 			{
 				if (k > 0 && list[k + 1] - list[k] != 1 && list[k] - list[k - 1] != 1)
 				{
-					num3++;
+					ascDoubleBreaks++;
 				}
 				if (list[k + 1] - list[k] != 1)
 				{
-					num4++;
+					ascBreaks++;
 				}
 			}
-			if (list.Count >= 8 && ((num == 0 && num2 <= 2) || (num == 1 && num2 <= 1) || (num3 == 0 && num4 <= 2) || (num3 == 1 && num4 <= 1)))
+			if (list.Count >= 8 && ((descDoubleBreaks == 0 && descBreaks <= 2) || (descDoubleBreaks == 1 && descBreaks <= 1) || (ascDoubleBreaks == 0 && ascBreaks <= 2) || (ascDoubleBreaks == 1 && ascBreaks <= 1)))
 			{
 				this.isCircle = true;
 				Debug.Log("isCircle");
