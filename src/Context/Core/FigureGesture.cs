@@ -48,7 +48,7 @@ namespace Context.Core
 				float degrees = radians * 57.29578f;
 				int quadrant = this.Quadrant(p1, p2);
 				int dir = this.GetDirByAngQuad(degrees, quadrant);
-				this.dirsArr.Add((float)dir);
+				this.dirsArr.Add(dir);
 			}
 			string dirs = this.RepDiff();
 			this.JudgeIfCircle(dirs);
