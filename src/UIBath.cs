@@ -316,7 +316,7 @@ public class UIBath : UIBaseWindow
         RegisterMessage(this, messageList);
 
         // All six dots are cleared so a new stir starts from an empty circle.
-        for (int i = 0; i < 6; i++)
+        for (int i = 0; i < NEED_CIRCLE_CNT; i++)
         {
             zhenfaDotList[i].SetActive(false);
         }
