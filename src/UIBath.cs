@@ -297,7 +297,7 @@ public class UIBath : UIBaseWindow
         {
             if (!ri.IsEmpty())
             {
-                needBathItem[i] = (int)ri.GetItem();
+                needBathItem[i] = ri.GetItem();
             }
         }
 
