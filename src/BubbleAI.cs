@@ -35,15 +35,15 @@ public class BubbleAI : MonoBehaviour {
     {
         float duration = 3.0f;
 
-        float mF1 = UnityEngine.Random.Range(-0.5f, 5);
-        float mF2 = UnityEngine.Random.Range(0, 1.0f);
+        float offsetY = UnityEngine.Random.Range(-0.5f, 5);
+        float offsetX = UnityEngine.Random.Range(0, 1.0f);
         float startTime = Time.time;
 
         Vector3 srcPos = this.transform.position;
         Vector3 tarPos = ARManager.instance.target.transform.Find("bubblePos_" + index).position;
 
         Vector3 center = (srcPos + tarPos) * 0.5f;
-        center -= new Vector3(mF2, mF1, 0);
+        center -= new Vector3(offsetX, offsetY, 0);
 
         Vector3 sCenter = srcPos - center;
         Vector3 tCenter = tarPos - center;
