@@ -45,7 +45,7 @@ namespace Context.Core
 				Vector2 delta = new Vector2(p1.x - p2.x, p1.y - p2.y);
 				float distance = Vector2.Distance(p1, p2);
 				float radians = Mathf.Asin(delta.y / distance);
-				float degrees = radians * 57.29578f;
+				float degrees = radians * Mathf.Rad2Deg;
 				int quadrant = this.Quadrant(p1, p2);
 				int dir = this.GetDirByAngQuad(degrees, quadrant);
 				this.dirsArr.Add(dir);
