@@ -66,14 +66,14 @@ public class UISave : UIBaseWindow
         base.InitWindowOnAwake();
         for(int i = 0;i<6;i++)
         {
-            dataSlot[i] = (GameUtility.FindDeepChild(this.gameObject, string.Format("DataSlot/{0}",i)) as Transform).gameObject;
+            dataSlot[i] = GameUtility.FindDeepChild(this.gameObject, string.Format("DataSlot/{0}",i)).gameObject;
         }
-        confirmBox = (GameUtility.FindDeepChild(this.gameObject, "ConfirmBox") as Transform).gameObject;
-        btnLeft = (GameUtility.FindDeepChild(this.gameObject, "ConfirmBox/content/btnLeft") as Transform).gameObject;
-        btnRight = (GameUtility.FindDeepChild(this.gameObject, "ConfirmBox/content/btnRight") as Transform).gameObject;
-        btnClose = (GameUtility.FindDeepChild(this.gameObject, "ConfirmBox/content/btnClose") as Transform).gameObject;
+        confirmBox = GameUtility.FindDeepChild(this.gameObject, "ConfirmBox").gameObject;
+        btnLeft = GameUtility.FindDeepChild(this.gameObject, "ConfirmBox/content/btnLeft").gameObject;
+        btnRight = GameUtility.FindDeepChild(this.gameObject, "ConfirmBox/content/btnRight").gameObject;
+        btnClose = GameUtility.FindDeepChild(this.gameObject, "ConfirmBox/content/btnClose").gameObject;
         boxText = GameUtility.FindDeepChild<UILabel>(this.gameObject, "ConfirmBox/content/Label");
-        soundBtn = (GameUtility.FindDeepChild(this.gameObject, "BtnSound") as Transform).gameObject;
+        soundBtn = GameUtility.FindDeepChild(this.gameObject, "BtnSound").gameObject;
 
         grid = GameUtility.FindDeepChild<UIGrid>(this.gameObject ,"ScrollView/Grid");
 
@@ -83,7 +83,7 @@ public class UISave : UIBaseWindow
             soundBtn.GetComponent<UISprite>().spriteName = SoundManager.instance.isBgMusicOn == 1 ? "sound_on" : "sound_off";
         };
 
-        testEntrance = (GameUtility.FindDeepChild(this.gameObject, "testEntrance") as Transform).gameObject;
+        testEntrance = GameUtility.FindDeepChild(this.gameObject, "testEntrance").gameObject;
         UIEventListener.Get(testEntrance).onPress = TestEntrancePress; 
     }
 
@@ -199,13 +199,13 @@ public class UISave : UIBaseWindow
 
         //////补充空存档位置
         GameObject lastOne = NGUITools.AddChild(grid.gameObject, saveItemPrefab);
-        (GameUtility.FindDeepChild(lastOne, "btnCreate") as Transform).gameObject.SetActive(false);
-        (GameUtility.FindDeepChild(lastOne, "btnDelete") as Transform).gameObject.SetActive(false);
-        (GameUtility.FindDeepChild(lastOne, "icon") as Transform).gameObject.SetActive(false);
-        (GameUtility.FindDeepChild(lastOne, "Name") as Transform).gameObject.SetActive(false);
-        (GameUtility.FindDeepChild(lastOne, "Time") as Transform).gameObject.SetActive(false);
+        GameUtility.FindDeepChild(lastOne, "btnCreate").gameObject.SetActive(false);
+        GameUtility.FindDeepChild(lastOne, "btnDelete").gameObject.SetActive(false);
+        GameUtility.FindDeepChild(lastOne, "icon").gameObject.SetActive(false);
+        GameUtility.FindDeepChild(lastOne, "Name").gameObject.SetActive(false);
+        GameUtility.FindDeepChild(lastOne, "Time").gameObject.SetActive(false);
 
-        (GameUtility.FindDeepChild(lastOne,"BG") as Transform).gameObject.GetComponent<UISprite_shader>().SetGray();
+        GameUtility.FindDeepChild(lastOne,"BG").gameObject.GetComponent<UISprite_shader>().SetGray();
 
 
         // Bitmask of occupied slots, with slot n stored at bit n+1. Example: slots 1 and 3 set
@@ -234,14 +234,14 @@ public class UISave : UIBaseWindow
 
         // Toggles the delete button on every occupied row. The handler captures this pass's datas
         // list.
-        UIEventListener.Get((GameUtility.FindDeepChild(this.gameObject, "btnDeleteData") as Transform).gameObject).onClick = (obj)=> 
+        UIEventListener.Get(GameUtility.FindDeepChild(this.gameObject, "btnDeleteData").gameObject).onClick = (obj)=> 
         {
                       
           for (int i = 0; i < datas.Count; ++i)
           {
             if (datas[i].slot == 0) continue;
 
-			((GameUtility.FindDeepChild(dataSlotList[datas[i].slot - 1], "btnDelete") as Transform).gameObject).SetActive(!((GameUtility.FindDeepChild(dataSlotList[datas[i].slot - 1], "btnDelete") as Transform).gameObject.activeSelf));
+			GameUtility.FindDeepChild(dataSlotList[datas[i].slot - 1], "btnDelete").gameObject.SetActive(!GameUtility.FindDeepChild(dataSlotList[datas[i].slot - 1], "btnDelete").gameObject.activeSelf);
 
 		  }
          
@@ -418,8 +418,8 @@ public class UISave : UIBaseWindow
     public void InitDataItem(int index, GameData.SaveData sd = null)
     {
         GameObject obj = dataSlotList[index];
-        GameObject btnCreate = (GameUtility.FindDeepChild(obj, "btnCreate") as Transform).gameObject;
-        GameObject btnDelete = (GameUtility.FindDeepChild(obj, "btnDelete") as Transform).gameObject;
+        GameObject btnCreate = GameUtility.FindDeepChild(obj, "btnCreate").gameObject;
+        GameObject btnDelete = GameUtility.FindDeepChild(obj, "btnDelete").gameObject;
         UISprite icon = GameUtility.FindDeepChild<UISprite>(obj, "icon/Sprite");
         UITexture uitxt = GameUtility.FindDeepChild<UITexture>(obj, "icon/Head");
 
