@@ -209,8 +209,8 @@ public class UISave : UIBaseWindow
 
 
         // Bitmask of occupied slots, with slot n stored at bit n+1. Example: slots 1 and 3 set
-        // bits 2 and 4, giving es = 20.
-        int es = 0; ;
+        // bits 2 and 4, giving occupiedSlots = 20.
+        int occupiedSlots = 0; ;
         for (int i = 0; i < datas.Count; ++i)
         {
             // Slot 0 is the built-in test save and is never shown as a row.
@@ -220,13 +220,13 @@ public class UISave : UIBaseWindow
             // count would index past the list.
             InitDataItem(datas[i].slot - 1, datas[i]);
 
-            es |= (1 << (datas[i].slot + 1 & 31));
+            occupiedSlots |= (1 << (datas[i].slot + 1 & 31));
         }
 
         // Every numbered row whose bit is clear gets the empty "create" layout.
         for (int i = 1; i <= dataSlotList.Count; ++i)
         {
-            if ((es & (1 << (i + 1))) == 0)
+            if ((occupiedSlots & (1 << (i + 1))) == 0)
             {
                 InitDataItem(i - 1);
             }
