@@ -210,7 +210,7 @@ public class UISave : UIBaseWindow
 
         // Bitmask of occupied slots, with slot n stored at bit n+1. Example: slots 1 and 3 set
         // bits 2 and 4, giving occupiedSlots = 20.
-        int occupiedSlots = 0; ;
+        int occupiedSlots = 0;
         for (int i = 0; i < datas.Count; ++i)
         {
             // Slot 0 is the built-in test save and is never shown as a row.
@@ -220,7 +220,7 @@ public class UISave : UIBaseWindow
             // count would index past the list.
             InitDataItem(datas[i].slot - 1, datas[i]);
 
-            occupiedSlots |= (1 << (datas[i].slot + 1 & 31));
+            occupiedSlots |= (1 << (datas[i].slot + 1));
         }
 
         // Every numbered row whose bit is clear gets the empty "create" layout.
