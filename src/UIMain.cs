@@ -352,7 +352,7 @@ public class UIMain : UIBaseWindow, IView
         }
         UIManager.GetInstance().HideStar();
         GameObject starBoomPrefab = Resources.Load("Prefabs/Effect_StarBoom") as GameObject;
-        GameObject starEff = Instantiate(starBoomPrefab, target.position, Quaternion.identity) as GameObject;
+        GameObject starEff = Instantiate(starBoomPrefab, target.position, Quaternion.identity);
         starEff.transform.position = target.position;
         DoEnergyChange();
         Debug.Log("move complete");
@@ -375,7 +375,7 @@ public class UIMain : UIBaseWindow, IView
         }
         UIManager.GetInstance().HideStar();
         GameObject starBoomPrefab = Resources.Load("Prefabs/Effect_StarBoom") as GameObject;
-        GameObject starEff = Instantiate(starBoomPrefab, target.position, Quaternion.identity) as GameObject;
+        GameObject starEff = Instantiate(starBoomPrefab, target.position, Quaternion.identity);
         starEff.transform.parent = transform;
         starEff.transform.position = target.position;
         StartCoroutine("EggEnergyPlus");
