@@ -65,7 +65,7 @@ public class EggPageItem : MonoBehaviour
             // The egg at page*7+i in the player's list fills slot i.
             GameObject eggPrefab = Resources.Load("Prefabs/Egg_" + GameData.curPlayer.eggList[page * 7 + i]) as GameObject;
 
-            GameObject mEgg = Instantiate(eggPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+            GameObject mEgg = Instantiate(eggPrefab, Vector3.zero, Quaternion.identity);
             mEgg.transform.parent = GameUtility.FindDeepChild<Transform>(eggList[i].gameObject, "EggContainer");
             mEgg.transform.localPosition = new Vector3(0f, 0f, 0f);
             mEgg.transform.localScale = new Vector3(70f, 70f, 70f);
