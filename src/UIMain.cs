@@ -937,9 +937,9 @@ public class UIMain : UIBaseWindow, IView
             }
             // The clip offset is clamped at -110, which matches S_TOTALDIS, and the slider is
             // clamped at its 0.085 floor.
-            if (pan.clipOffset.y < -110)
+            if (pan.clipOffset.y < -S_TOTALDIS)
             {
-                pan.clipOffset = new Vector2(pan.clipOffset.x, -110);
+                pan.clipOffset = new Vector2(pan.clipOffset.x, -S_TOTALDIS);
             }
             if (pro.value < 0.085f)
             {
