@@ -366,7 +366,7 @@ public class UIMain : UIBaseWindow, IView
         Transform target = eggMaskPan.transform;
         // The star starts from the slider of the current functionType, so functionType must map to
         // a slider there.
-        UIManager.GetInstance().energyStar.transform.position = GetFunctionChangePro(functionType).transform.position; ;
+        UIManager.GetInstance().energyStar.transform.position = GetFunctionChangePro(functionType).transform.position;
         Transform src = UIManager.GetInstance().energyStar.transform;
         while (src.position != target.position)
         {
