@@ -11,7 +11,7 @@ public class UINamePet : UIBaseWindow
 
     };
 
-    private UILabel name;
+    private UILabel lblName;
     private int iconId = 1;
     private int curCharType = 0;
     private UITexture headIcon;
@@ -24,7 +24,7 @@ public class UINamePet : UIBaseWindow
         RegisterMessage(this, MessageList);
         // Navigation type 2 shows kuang without coins. Back opens the save window.
         UIManager.GetInstance().ShowWindow(WindowID.WindowID_Navigation,new ShowWindowData(new object[] { 2, new System.Action(()=> { UIManager.GetInstance().ShowWindow(WindowID.WindowID_Save, new ShowWindowData(null)); }),"请你为你的恰比精灵取个名字" } ));
-        name.text = null;
+        lblName.text = null;
 
         // For example, iconId 3 loads "Texture/HeadIcon/TX_save_3".
         string path = "Texture/HeadIcon/TX_save_" + iconId;
@@ -79,7 +79,7 @@ public class UINamePet : UIBaseWindow
             }             
         }
           
-        name = GameUtility.FindDeepChild<UILabel>(gameObject, "content/GameObject/name/Label");
+        lblName = GameUtility.FindDeepChild<UILabel>(gameObject, "content/GameObject/name/Label");
 
         UIEventListener.Get(GameUtility.FindDeepChild(gameObject, "btnBackspace").gameObject).onClick = OnLetterDelete;
         UIEventListener.Get(GameUtility.FindDeepChild(gameObject, "btnComplete").gameObject).onClick = OnConfirmClick;
@@ -89,25 +89,25 @@ public class UINamePet : UIBaseWindow
     {
         SoundManager.instance.PlayingSound(SoundManager.SoundType.SOUND_LETTER_PICK);
         // Caps the name at two characters. The pick sound still plays when full.
-        if (name.text.Length >= 2)
+        if (lblName.text.Length >= 2)
             return;
-        name.text = string.Format(@"{0}{1}",name.text, go.GetComponentInChildren<UILabel>().text);
+        lblName.text = string.Format(@"{0}{1}",lblName.text, go.GetComponentInChildren<UILabel>().text);
     }
 
     void OnLetterDelete(GameObject go)
     {
-        if (name.text.Length <= 0)
+        if (lblName.text.Length <= 0)
             return;
-        name.text = name.text.Remove(name.text.Length - 1);
+        lblName.text = lblName.text.Remove(lblName.text.Length - 1);
     }
 
     void OnConfirmClick(GameObject go)
     {
         // Confirm does nothing unless exactly two characters are entered.
-        if (name.text.Length != 2)
+        if (lblName.text.Length != 2)
             return;
         SoundManager.instance.PlayingSound(SoundManager.SoundType.SOUND_SUCCESS_NAME);
-        CreateData(name.text, GameData.DataType.Rich);
+        CreateData(lblName.text, GameData.DataType.Rich);
     }
 
     void CreateData(string name,GameData.DataType dataType)
