@@ -142,13 +142,13 @@ public class UINamePet : UIBaseWindow
         {
             // The data array is read in the order iconId, petUid, charType, then a level array. A
             // wrong type in any slot throws InvalidCastException.
-            object[] dics = (object[])winData.data;
-            if (dics != null)
+            object[] data = (object[])winData.data;
+            if (data != null)
             {
-                iconId = (int)dics[0];
-                petUid = (string)dics[1];
-                curCharType = (int)dics[2];
-                levelArray = (int[])dics[3];
+                iconId = (int)data[0];
+                petUid = (string)data[1];
+                curCharType = (int)data[2];
+                levelArray = (int[])data[3];
             }      
         }  
     }
