@@ -122,9 +122,9 @@ public class UIHatching : UIBaseWindow
             return;
 
         // At least one page is always shown: 0 eggs reads "1/1", and 8 eggs reads "x/2".
-        int i = Mathf.Max(1, Mathf.CeilToInt(GameData.curPlayer.eggList.Count / 7f));
+        int pageCnt = Mathf.Max(1, Mathf.CeilToInt(GameData.curPlayer.eggList.Count / 7f));
 
-        pageLabel.text = centeredObj.GetComponent<EggPageItem>().index + 1 + "/" + i;
+        pageLabel.text = centeredObj.GetComponent<EggPageItem>().index + 1 + "/" + pageCnt;
         centeredObj.GetComponent<EggPageItem>().DoEggJump();
     }
 
