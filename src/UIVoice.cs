@@ -31,7 +31,7 @@ public class UIVoice : UIBaseWindow, IView
              {
                  // The navigation back action stops the toy with a 0 byte, clears the current
                  // player and opens the save window.
-                 PlatformTools.StartSendBLECommand("552501" + string.Format("{0:X2}", (int)0).PadRight(26, '0'));
+                 PlatformTools.StartSendBLECommand("552501" + string.Format("{0:X2}", 0).PadRight(26, '0'));
                  GameData.curPlayer = null;
                  UIManager.GetInstance().ShowWindow(WindowID.WindowID_Save, new ShowWindowData(null));
 
@@ -62,7 +62,7 @@ public class UIVoice : UIBaseWindow, IView
             case "RecordingSucc":
                 voiceNormal.SetActive(false);
                 voiceSuc.SetActive(true);
-                PlatformTools.StartSendBLECommand("552501" + string.Format("{0:X2}", (int)0).PadRight(26, '0'));
+                PlatformTools.StartSendBLECommand("552501" + string.Format("{0:X2}", 0).PadRight(26, '0'));
                 // Waits 1.5 s so the success icon can be seen before saving; CancelInvoke on hide
                 // stops it if the window closes first.
                 Invoke("CreateData", 1.5f);
@@ -77,7 +77,7 @@ public class UIVoice : UIBaseWindow, IView
     {
         RemoveMessage(this, MessageList);
         base.HideWindow(action);
-        PlatformTools.StartSendBLECommand("552501" + string.Format("{0:X2}", (int)0).PadRight(26, '0'));
+        PlatformTools.StartSendBLECommand("552501" + string.Format("{0:X2}", 0).PadRight(26, '0'));
         CancelInvoke();
     }
 
@@ -85,7 +85,7 @@ public class UIVoice : UIBaseWindow, IView
     {
         RemoveMessage(this, MessageList);
         base.HideWindowDirectly();
-        PlatformTools.StartSendBLECommand("552501" + string.Format("{0:X2}", (int)0).PadRight(26, '0'));
+        PlatformTools.StartSendBLECommand("552501" + string.Format("{0:X2}", 0).PadRight(26, '0'));
         CancelInvoke();
     }
 
