@@ -46,7 +46,7 @@ public class UITutorial : UIBaseWindow
         }
 
         btnBack = GameUtility.FindDeepChild(gameObject, "BtnBack").gameObject;
-        UIEventListener.Get(btnBack).onClick = (UIEventListener.VoidDelegate)
+        UIEventListener.Get(btnBack).onClick =
             ((go) =>
             {
                 GameManager.Instance.LoadGameScene("MainScene", () =>
