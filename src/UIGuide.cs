@@ -112,7 +112,7 @@ public class UIGuide : UIBaseWindow,IWindowAnimation
             // Springs to the next cell. With index 2 and a cellWidth of 600, the target x is
             // -1800.
             SpringPanel.Begin(scrollView.gameObject, new Vector3(
-                (grid.GetComponent<UICenterOnChild>().centeredObject.GetComponent<UIListItem>().index + 1) * -1 * grid.GetComponent<UIGrid>().cellWidth,
+                (grid.GetComponent<UICenterOnChild>().centeredObject.GetComponent<UIListItem>().index + 1) * -1 * grid.cellWidth,
                 0f, 0f), 8);
 
         }
