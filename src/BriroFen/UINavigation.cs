@@ -56,26 +56,23 @@ namespace BriroFen
         {
             base.ResetWindow(null);
 
-            if (winData == null || winData != null)
-            {
-                float screenScale = Screen.width * 1f / Screen.height;
-                // Moves the bar so its y is 640 / aspect + 65 and leaves x unchanged. At 1136×640
-                // the aspect is 1.775, so y ≈ 425.6.
-                tpNav.transform.localPosition -= new Vector3(0, tpNav.transform.localPosition.y- (640 / screenScale + 65));
+            float screenScale = Screen.width * 1f / Screen.height;
+            // Moves the bar so its y is 640 / aspect + 65 and leaves x unchanged. At 1136×640
+            // the aspect is 1.775, so y ≈ 425.6.
+            tpNav.transform.localPosition -= new Vector3(0, tpNav.transform.localPosition.y- (640 / screenScale + 65));
 
-                if (!showInit)
+            if (!showInit)
+            {
+                // showInit makes sure this handler is added only once, however often the
+                // window is reset.
+                this.OnStart += () =>
                 {
-                    // showInit makes sure this handler is added only once, however often the
-                    // window is reset.
-                    this.OnStart += () =>
-                    {
-                        tpNav.from = tpNav.transform.localPosition;
-                        // The tween slides down to 640 / aspect − 59. At 1136×640 that is ≈ 301.6,
-                        // which is 124 units below the start.
-                        tpNav.to = new Vector3(tpNav.from.x, 640 / screenScale - 59);
-                    };
-                    showInit = true;
-                }
+                    tpNav.from = tpNav.transform.localPosition;
+                    // The tween slides down to 640 / aspect − 59. At 1136×640 that is ≈ 301.6,
+                    // which is 124 units below the start.
+                    tpNav.to = new Vector3(tpNav.from.x, 640 / screenScale - 59);
+                };
+                showInit = true;
             }
 
             if (winData != null)
