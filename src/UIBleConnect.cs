@@ -168,9 +168,9 @@ public class UIBleConnect : UIBaseWindow, IView
                 PlatformTools.StartSendBLECommand("55020000000000000000000000000000");
                 break;
             case "ReceiveCharInfo":
-                System.Object[] body2 = (System.Object[])message.Body;
-                charType = (int)body2[0];
-                levelArray = (int[])body2[1];
+                System.Object[] charInfo = (System.Object[])message.Body;
+                charType = (int)charInfo[0];
+                levelArray = (int[])charInfo[1];
                 isCharInfoReceived = true;
                 break;
             case "WrongPet":
