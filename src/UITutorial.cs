@@ -79,7 +79,6 @@ public class UITutorial : UIBaseWindow
 
     IEnumerator PlayVedio(string path)
     {
-        System.DateTime preTime = System.DateTime.Now;
         // The movie plays full screen; the frame waits only happen when it started.
         var success = Handheld.PlayFullScreenMovie(path, Color.black, FullScreenMovieControlMode.Minimal);
         if (success)
