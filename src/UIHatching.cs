@@ -65,7 +65,7 @@ public class EggPageItem : MonoBehaviour
             // The egg at page*7+i in the player's list fills slot i.
             GameObject eggPrefab = Resources.Load("Prefabs/Egg_" + GameData.curPlayer.eggList[page * 7 + i]) as GameObject;
 
-            GameObject mEgg = Instantiate(eggPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+            GameObject mEgg = Instantiate(eggPrefab, Vector3.zero, Quaternion.identity);
             mEgg.transform.parent = GameUtility.FindDeepChild<Transform>(eggList[i].gameObject, "EggContainer");
             mEgg.transform.localPosition = new Vector3(0f, 0f, 0f);
             mEgg.transform.localScale = new Vector3(70f, 70f, 70f);
@@ -122,9 +122,9 @@ public class UIHatching : UIBaseWindow
             return;
 
         // At least one page is always shown: 0 eggs reads "1/1", and 8 eggs reads "x/2".
-        int i = Mathf.Max(1, Mathf.CeilToInt(GameData.curPlayer.eggList.Count / 7f));
+        int pageCnt = Mathf.Max(1, Mathf.CeilToInt(GameData.curPlayer.eggList.Count / 7f));
 
-        pageLabel.text = centeredObj.GetComponent<EggPageItem>().index + 1 + "/" + i;
+        pageLabel.text = centeredObj.GetComponent<EggPageItem>().index + 1 + "/" + pageCnt;
         centeredObj.GetComponent<EggPageItem>().DoEggJump();
     }
 

@@ -352,7 +352,7 @@ public class UIMain : UIBaseWindow, IView
         }
         UIManager.GetInstance().HideStar();
         GameObject starBoomPrefab = Resources.Load("Prefabs/Effect_StarBoom") as GameObject;
-        GameObject starEff = Instantiate(starBoomPrefab, target.position, Quaternion.identity) as GameObject;
+        GameObject starEff = Instantiate(starBoomPrefab, target.position, Quaternion.identity);
         starEff.transform.position = target.position;
         DoEnergyChange();
         Debug.Log("move complete");
@@ -366,7 +366,7 @@ public class UIMain : UIBaseWindow, IView
         Transform target = eggMaskPan.transform;
         // The star starts from the slider of the current functionType, so functionType must map to
         // a slider there.
-        UIManager.GetInstance().energyStar.transform.position = GetFunctionChangePro(functionType).transform.position; ;
+        UIManager.GetInstance().energyStar.transform.position = GetFunctionChangePro(functionType).transform.position;
         Transform src = UIManager.GetInstance().energyStar.transform;
         while (src.position != target.position)
         {
@@ -375,7 +375,7 @@ public class UIMain : UIBaseWindow, IView
         }
         UIManager.GetInstance().HideStar();
         GameObject starBoomPrefab = Resources.Load("Prefabs/Effect_StarBoom") as GameObject;
-        GameObject starEff = Instantiate(starBoomPrefab, target.position, Quaternion.identity) as GameObject;
+        GameObject starEff = Instantiate(starBoomPrefab, target.position, Quaternion.identity);
         starEff.transform.parent = transform;
         starEff.transform.position = target.position;
         StartCoroutine("EggEnergyPlus");
@@ -937,9 +937,9 @@ public class UIMain : UIBaseWindow, IView
             }
             // The clip offset is clamped at -110, which matches S_TOTALDIS, and the slider is
             // clamped at its 0.085 floor.
-            if (pan.clipOffset.y < -110)
+            if (pan.clipOffset.y < -S_TOTALDIS)
             {
-                pan.clipOffset = new Vector2(pan.clipOffset.x, -110);
+                pan.clipOffset = new Vector2(pan.clipOffset.x, -S_TOTALDIS);
             }
             if (pro.value < 0.085f)
             {

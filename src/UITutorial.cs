@@ -46,7 +46,7 @@ public class UITutorial : UIBaseWindow
         }
 
         btnBack = GameUtility.FindDeepChild(gameObject, "BtnBack").gameObject;
-        UIEventListener.Get(btnBack).onClick = (UIEventListener.VoidDelegate)
+        UIEventListener.Get(btnBack).onClick =
             ((go) =>
             {
                 GameManager.Instance.LoadGameScene("MainScene", () =>
@@ -79,7 +79,6 @@ public class UITutorial : UIBaseWindow
 
     IEnumerator PlayVedio(string path)
     {
-        System.DateTime preTime = System.DateTime.Now;
         // The movie plays full screen; the frame waits only happen when it started.
         var success = Handheld.PlayFullScreenMovie(path, Color.black, FullScreenMovieControlMode.Minimal);
         if (success)
