@@ -10,13 +10,13 @@ public class TestSave : MonoBehaviour {
         IOHelper.CreateDirectory(folderPath);
         string filePath = folderPath + "/" + "GameData.sav";
 
-        TestClass aaaa = new TestClass();
-        IOHelper.SetData(filePath, aaaa);
+        TestClass saved = new TestClass();
+        IOHelper.SetData(filePath, saved);
 
-        TestClass bbbb = (TestClass)IOHelper.GetData(filePath, typeof(TestClass));
-        Debug.Log(bbbb.Name);
-        Debug.Log(bbbb.Age);
-        Debug.Log(bbbb.Ints);
+        TestClass loaded = (TestClass)IOHelper.GetData(filePath, typeof(TestClass));
+        Debug.Log(loaded.Name);
+        Debug.Log(loaded.Age);
+        Debug.Log(loaded.Ints);
 
 	}
 	
