@@ -9,22 +9,22 @@ public class FadeInOutUtility
 		{
 			go.SetActive(true);
 		}
-		UIPanel component = go.GetComponent<UIPanel>();
-		if (component != null)
+		UIPanel panel = go.GetComponent<UIPanel>();
+		if (panel != null)
 		{
-			component.alpha = 0f;
+			panel.alpha = 0f;
 		}
 		else
 		{
-			UIWidget component2 = go.GetComponent<UIWidget>();
-			if (component2 != null)
+			UIWidget widget = go.GetComponent<UIWidget>();
+			if (widget != null)
 			{
-				component2.alpha = 0f;
+				widget.alpha = 0f;
 			}
 			else
 			{
-				UIWidget uIWidget = go.AddComponent<UIWidget>();
-				uIWidget.alpha = 0f;
+				UIWidget newWidget = go.AddComponent<UIWidget>();
+				newWidget.alpha = 0f;
 			}
 		}
 		go.transform.localScale = new Vector3(0.9f, 0.9f, 1f);
