@@ -263,11 +263,11 @@ public class InternalMsgManager : MonoBehaviour
                 }, false, false);
             }
         }
-        else if (status == ("blestatus" + 4))
+        else if (status == ("blestatus" + (int)BleStatus.CBCentralManagerStatePoweredOff))
         {
             bleCurrentStatus = BleStatus.CBCentralManagerStatePoweredOff;
         }
-        else if (status == ("blestatus" + 5))
+        else if (status == ("blestatus" + (int)BleStatus.CBCentralManagerStatePoweredOn))
         {
             bleCurrentStatus = BleStatus.CBCentralManagerStatePoweredOn;
             Facade.Instance.SendMessageCommand("Connecting");
