@@ -412,8 +412,6 @@ public class InternalMsgManager : MonoBehaviour
                 Facade.Instance.SendMessageCommand("ReceiveCharInfo", new object[] { charId, arr });
                 break;
             case "04":
-                string uid1 = message.Substring(6, 8);
-                string uid2 = message.Substring(14, 8);
                 // uid is bytes 3–6 as text; the character id is byte 7.
                 string uid = message.Substring(6, 8);
                 int charId4 = int.Parse (message.Substring (14, 2), System.Globalization.NumberStyles.HexNumber);
