@@ -422,10 +422,10 @@ public class InternalMsgManager : MonoBehaviour
                 {
                     // Byte 4 sets both the character type and the type passed to ChangeLv. Ignored
                     // when no player is loaded.
-                    int taskId = int.Parse(message.Substring(8, 2), System.Globalization.NumberStyles.HexNumber);
-                    int taskLevel = int.Parse(message.Substring(10, 2), System.Globalization.NumberStyles.HexNumber);
-                    GameData.curPlayer.mPet.charType = taskId;
-                    GameData.curPlayer.mPet.ChangeLv(taskId, taskLevel);
+                    int charType = int.Parse(message.Substring(8, 2), System.Globalization.NumberStyles.HexNumber);
+                    int charLevel = int.Parse(message.Substring(10, 2), System.Globalization.NumberStyles.HexNumber);
+                    GameData.curPlayer.mPet.charType = charType;
+                    GameData.curPlayer.mPet.ChangeLv(charType, charLevel);
                     Facade.Instance.SendMessageCommand("PetCharLevelUp");
                 }
                 break;
