@@ -509,10 +509,10 @@ public class InternalMsgManager : MonoBehaviour
                 break;
             case "22"://触发感应
                 // The sensor type is byte 3, and its two parameters are bytes 4 and 5.
-                _SensorType type22 = (_SensorType)(int.Parse(message.Substring(6, 2), System.Globalization.NumberStyles.HexNumber));
+                _SensorType sensorType = (_SensorType)(int.Parse(message.Substring(6, 2), System.Globalization.NumberStyles.HexNumber));
                 int param1 = int.Parse(message.Substring(8, 2), System.Globalization.NumberStyles.HexNumber);
                 int param2 = int.Parse(message.Substring(10, 2), System.Globalization.NumberStyles.HexNumber);
-                UpdateSensorState(type22, param1, param2);
+                UpdateSensorState(sensorType, param1, param2);
                 break;
             case "25":
                 int recordResult = int.Parse(message.Substring(6, 2), System.Globalization.NumberStyles.HexNumber);
