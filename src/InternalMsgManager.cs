@@ -414,8 +414,8 @@ public class InternalMsgManager : MonoBehaviour
             case "04":
                 // uid is bytes 3–6 as text; the character id is byte 7.
                 string uid = message.Substring(6, 8);
-                int charId4 = int.Parse (message.Substring (14, 2), System.Globalization.NumberStyles.HexNumber);
-                Facade.Instance.SendMessageCommand("ReceiveUid", new object[] { uid, charId4 });
+                int uidCharId = int.Parse (message.Substring (14, 2), System.Globalization.NumberStyles.HexNumber);
+                Facade.Instance.SendMessageCommand("ReceiveUid", new object[] { uid, uidCharId });
                 break;
             case "05":
                 if(GameData.curPlayer != null)
