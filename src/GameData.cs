@@ -642,8 +642,8 @@ static public class GameData
 	{
 		//need update slot data on create new character
 		UIManager.GetInstance ().ShowWindow (WindowID.WindowID_Waiting, new ShowWindowData(true));
-		SaveData data2 = new SaveData(curSlot, curPlayer.dataType, curPlayer.mPet.iconID, curPlayer.mPet.name, DateTime.Now);
-		data.Add (data2);
+		SaveData slotData = new SaveData(curSlot, curPlayer.dataType, curPlayer.mPet.iconID, curPlayer.mPet.name, DateTime.Now);
+		data.Add (slotData);
 
 		Loom.RunAsync(delegate () 
 		{
