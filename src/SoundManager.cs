@@ -327,10 +327,10 @@ public class SoundManager : MonoBehaviour
         {
             // Throws KeyNotFoundException when the type has no entry in soundKeyList.
             clip = (AudioClip)Resources.Load("Audio/" + GameDefine.soundKeyList[type], typeof(AudioClip));
-            SoundGroup SoundGroup = new SoundGroup();
-            SoundGroup.audioClip = clip;
-            SoundGroup.sountType = type;
-            soundList.Add(SoundGroup);
+            SoundGroup newGroup = new SoundGroup();
+            newGroup.audioClip = clip;
+            newGroup.sountType = type;
+            soundList.Add(newGroup);
         }
         return clip;
     }
