@@ -232,9 +232,7 @@ public class SoundManager : MonoBehaviour
     /// <param name="type"></param>
     public AudioClip GetBgmAudioClip(BgmType type)
     {
-        AudioClip clip = null;
-        clip = (AudioClip)Resources.Load("Audio/" + GameDefine.BgmKeyList[type], typeof(AudioClip));
-        return clip;
+        return (AudioClip)Resources.Load("Audio/" + GameDefine.BgmKeyList[type], typeof(AudioClip));
     }
 
     /// <summary>
