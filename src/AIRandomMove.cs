@@ -72,11 +72,11 @@ public class AIRandomMove : MonoBehaviour
 	{
 		// Integer Range excludes the maximum: stopTime 1–4, moveTime 1–19, velocity -10–9, so an
 		// axis can be zero.
-		stopTime = (int)UnityEngine.Random.Range(1, 5);
-		moveTime = (int)UnityEngine.Random.Range(1, 20);
-		vel_x = (int)UnityEngine.Random.Range(-10, 10);
-		vel_y = (int)UnityEngine.Random.Range(-10, 10);
-		vel_z = (int)UnityEngine.Random.Range(-10, 10);
+		stopTime = UnityEngine.Random.Range(1, 5);
+		moveTime = UnityEngine.Random.Range(1, 20);
+		vel_x = UnityEngine.Random.Range(-10, 10);
+		vel_y = UnityEngine.Random.Range(-10, 10);
+		vel_z = UnityEngine.Random.Range(-10, 10);
 	}
 
 	void Check()
