@@ -137,20 +137,20 @@ public class EnergyDecreaseUtility : MonoBehaviour
         if (GameData.curPlayer != null)
         {
             System.TimeSpan span = new System.TimeSpan();
-            int minute;
+            int periods;
             int index;
             span = System.DateTime.Now.Subtract(GameData.curPlayer.OfflineTime);
             if (span.TotalSeconds - 12 * 3600 > 0)
             {
                 // Only time beyond twelve hours counts, in 300-second periods; 13 hours offline
                 // gives 3600 / 300 = 12 periods.
-                minute = Mathf.FloorToInt((float)(span.TotalSeconds - 12 * 3600) / 300);
+                periods = Mathf.FloorToInt((float)(span.TotalSeconds - 12 * 3600) / 300);
                 for (index = 0; index < GameData.curPlayer.mPet.energyList.Count; index++)
                 {
                     // The stat at index i is paired with FunType value i + 1, so list order and
                     // enum order must agree; a 10% step times the number of five-minute periods is
                     // cut to int once, e.g. total 100 and 30 periods takes 300.
-                    GameData.curPlayer.mPet.energyList[index] -= (int)(GameData.GetChangeTotalValue((UIMain.FunType)(index + 1)) * 0.1 * minute);
+                    GameData.curPlayer.mPet.energyList[index] -= (int)(GameData.GetChangeTotalValue((UIMain.FunType)(index + 1)) * 0.1 * periods);
                     if (GameData.curPlayer.mPet.energyList[index] < 0)
                     {
                         GameData.curPlayer.mPet.energyList[index] = 0;
