@@ -123,9 +123,8 @@ public class EnergyDecreaseUtility : MonoBehaviour
 
     }
     //取消各项能量值扣除
-    public void ExcuteBathDecrease()
+    public void CancelAllDecrease()
     {
-        // Despite its name, this only stops all four decreases.
         CancelInvoke("BathDecrease");
         CancelInvoke("CureDecrease");
         CancelInvoke("FeedDecrease");
