@@ -263,11 +263,11 @@ public class InternalMsgManager : MonoBehaviour
                 }, false, false);
             }
         }
-        else if (status == ("blestatus" + 4))
+        else if (status == ("blestatus" + (int)BleStatus.CBCentralManagerStatePoweredOff))
         {
             bleCurrentStatus = BleStatus.CBCentralManagerStatePoweredOff;
         }
-        else if (status == ("blestatus" + 5))
+        else if (status == ("blestatus" + (int)BleStatus.CBCentralManagerStatePoweredOn))
         {
             bleCurrentStatus = BleStatus.CBCentralManagerStatePoweredOn;
             Facade.Instance.SendMessageCommand("Connecting");
@@ -412,22 +412,20 @@ public class InternalMsgManager : MonoBehaviour
                 Facade.Instance.SendMessageCommand("ReceiveCharInfo", new object[] { charId, arr });
                 break;
             case "04":
-                string uid1 = message.Substring(6, 8);
-                string uid2 = message.Substring(14, 8);
                 // uid is bytes 3–6 as text; the character id is byte 7.
                 string uid = message.Substring(6, 8);
-                int charId4 = int.Parse (message.Substring (14, 2), System.Globalization.NumberStyles.HexNumber);
-                Facade.Instance.SendMessageCommand("ReceiveUid", new object[] { uid, charId4 });
+                int uidCharId = int.Parse (message.Substring (14, 2), System.Globalization.NumberStyles.HexNumber);
+                Facade.Instance.SendMessageCommand("ReceiveUid", new object[] { uid, uidCharId });
                 break;
             case "05":
                 if(GameData.curPlayer != null)
                 {
                     // Byte 4 sets both the character type and the type passed to ChangeLv. Ignored
                     // when no player is loaded.
-                    int taskId = int.Parse(message.Substring(8, 2), System.Globalization.NumberStyles.HexNumber);
-                    int taskLevel = int.Parse(message.Substring(10, 2), System.Globalization.NumberStyles.HexNumber);
-                    GameData.curPlayer.mPet.charType = taskId;
-                    GameData.curPlayer.mPet.ChangeLv(taskId, taskLevel);
+                    int charType = int.Parse(message.Substring(8, 2), System.Globalization.NumberStyles.HexNumber);
+                    int charLevel = int.Parse(message.Substring(10, 2), System.Globalization.NumberStyles.HexNumber);
+                    GameData.curPlayer.mPet.charType = charType;
+                    GameData.curPlayer.mPet.ChangeLv(charType, charLevel);
                     Facade.Instance.SendMessageCommand("PetCharLevelUp");
                 }
                 break;
@@ -511,10 +509,10 @@ public class InternalMsgManager : MonoBehaviour
                 break;
             case "22"://触发感应
                 // The sensor type is byte 3, and its two parameters are bytes 4 and 5.
-                _SensorType type22 = (_SensorType)(int.Parse(message.Substring(6, 2), System.Globalization.NumberStyles.HexNumber));
+                _SensorType sensorType = (_SensorType)(int.Parse(message.Substring(6, 2), System.Globalization.NumberStyles.HexNumber));
                 int param1 = int.Parse(message.Substring(8, 2), System.Globalization.NumberStyles.HexNumber);
                 int param2 = int.Parse(message.Substring(10, 2), System.Globalization.NumberStyles.HexNumber);
-                UpdateSensorState(type22, param1, param2);
+                UpdateSensorState(sensorType, param1, param2);
                 break;
             case "25":
                 int recordResult = int.Parse(message.Substring(6, 2), System.Globalization.NumberStyles.HexNumber);

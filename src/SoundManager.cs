@@ -232,9 +232,7 @@ public class SoundManager : MonoBehaviour
     /// <param name="type"></param>
     public AudioClip GetBgmAudioClip(BgmType type)
     {
-        AudioClip clip = null;
-        clip = (AudioClip)Resources.Load("Audio/" + GameDefine.BgmKeyList[type], typeof(AudioClip));
-        return clip;
+        return (AudioClip)Resources.Load("Audio/" + GameDefine.BgmKeyList[type], typeof(AudioClip));
     }
 
     /// <summary>
@@ -327,10 +325,10 @@ public class SoundManager : MonoBehaviour
         {
             // Throws KeyNotFoundException when the type has no entry in soundKeyList.
             clip = (AudioClip)Resources.Load("Audio/" + GameDefine.soundKeyList[type], typeof(AudioClip));
-            SoundGroup SoundGroup = new SoundGroup();
-            SoundGroup.audioClip = clip;
-            SoundGroup.sountType = type;
-            soundList.Add(SoundGroup);
+            SoundGroup newGroup = new SoundGroup();
+            newGroup.audioClip = clip;
+            newGroup.sountType = type;
+            soundList.Add(newGroup);
         }
         return clip;
     }
