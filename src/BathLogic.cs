@@ -301,7 +301,7 @@ public class BathLogic : MonoBehaviour, IView
     {
         Debug.Log("PlayBoom");
         float time = 1f;
-        GameObject boomEff = Instantiate(effBoom, Vector3.zero, Quaternion.identity) as GameObject;
+        GameObject boomEff = Instantiate(effBoom, Vector3.zero, Quaternion.identity);
         boomEff.transform.position = Vector3.forward * 10;
         boomEff.transform.localScale = Vector3.one;
         SoundManager.instance.PlayingSound(SoundManager.SoundType.SOUND_BATH_STOVE_BOOM);
@@ -322,7 +322,7 @@ public class BathLogic : MonoBehaviour, IView
         ARManager.instance.StartDeviceCamera();
         ARManager.instance.StopTrack();
         GameObject prefab = Resources.Load("Prefabs/Effect_Xuneng") as GameObject;
-        GameObject xunengEff = Instantiate(prefab, Vector3.zero, Quaternion.identity) as GameObject;
+        GameObject xunengEff = Instantiate(prefab, Vector3.zero, Quaternion.identity);
         xunengEff.transform.position = Vector3.forward * 15;
         xunengEff.transform.GetComponent<DestroyEffect>().callback = () =>
         {
@@ -791,7 +791,7 @@ public class BathLogic : MonoBehaviour, IView
                         // completes the bath.
                         if (hit.collider.CompareTag("Bubble"))
                         {
-                            GameObject eff = Instantiate(effBubbleBoom, Vector3.zero, Quaternion.identity) as GameObject;
+                            GameObject eff = Instantiate(effBubbleBoom, Vector3.zero, Quaternion.identity);
                             eff.transform.position = hit.collider.transform.position;
                             SoundManager.instance.PlayingSound(SoundManager.SoundType.SOUND_BATH_BUBBLE_BOOM);
                             bathpool.Despawn(hit.collider.transform);
@@ -903,7 +903,7 @@ public class BathLogic : MonoBehaviour, IView
         Debug.Log("清洗完成");
         ARManager.instance.StopPetCollider();
         //播放星星闪烁的特效
-        GameObject effTemp = Instantiate(effBathComplete, Vector3.zero, Quaternion.identity) as GameObject;
+        GameObject effTemp = Instantiate(effBathComplete, Vector3.zero, Quaternion.identity);
         effTemp.transform.parent = ARManager.instance.arcam.transform;
         effTemp.transform.position = ARManager.instance.arcam.transform.TransformPoint(Vector3.forward * 10);
         SoundManager.instance.PlayingSound(SoundManager.SoundType.SOUND_BATH_STAR_BLINK);

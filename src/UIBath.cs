@@ -615,7 +615,7 @@ public class UIBath : UIBaseWindow
         bool notHit = true;
 
         GameObject prefab = Resources.Load("Models/Items/" + itemID) as GameObject;
-        GameObject item = Instantiate(prefab, Vector3.zero, Quaternion.identity) as GameObject;
+        GameObject item = Instantiate(prefab, Vector3.zero, Quaternion.identity);
 
         var list = item.GetComponentsInChildren<Transform>();
         // Every child is moved to the UI layer so the dropped model is drawn with the UI rather
@@ -645,7 +645,7 @@ public class UIBath : UIBaseWindow
             if (pos.y < 999.949f && notHit)
             {
                 GameObject s_prefab = Resources.Load("Prefabs/Effect_Spurting") as GameObject;
-                GameObject eff = Instantiate(s_prefab, new Vector3(1000.172f, 999.778f, 999.25f), Quaternion.identity) as GameObject;
+                GameObject eff = Instantiate(s_prefab, new Vector3(1000.172f, 999.778f, 999.25f), Quaternion.identity);
 
                 foreach (Transform trans in eff.transform)
                     trans.gameObject.layer = LayerMask.NameToLayer("UI");
