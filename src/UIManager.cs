@@ -257,7 +257,7 @@ public class UIManager : MonoBehaviour
             Debug.LogError("UIManager: no prefab for window " + id + " at Resources/" + path);
             return null;
         }
-        GameObject go = Instantiate(prefab) as GameObject;
+        GameObject go = Instantiate(prefab);
         go.name = prefab.name;
         go.transform.parent = windowRoot;
         go.transform.localPosition = Vector3.zero;
